@@ -65,7 +65,7 @@ namespace BRITEZA.RENRILIN.AddIns
         private void DrawBackground(Graphics g)
         {
 
-            g.FillEllipse(new SolidBrush(fillcolor), this.Bounds);
+            g.FillEllipse(new SolidBrush(fillcolor), this.ClientRectangle);
 
         }
 

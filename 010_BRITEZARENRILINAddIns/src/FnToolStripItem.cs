@@ -28,7 +28,7 @@ namespace BRITEZA.RENRILIN.AddIns
         }
         private void InitializeComponent()
         {
-            ComponentResourceManager resources = new ComponentResourceManager(typeof(LoadDocumentToolStripItem));
+            ComponentResourceManager resources = new ComponentResourceManager(typeof(FnToolStripItem));
         }
 
         public FnToolStripItem()
