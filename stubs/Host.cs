@@ -83,6 +83,9 @@ namespace BRITEZA.RENRILIN.MVC.AddIn
                 return null;
             ToolStripItem item = (ToolStripItem)Create(type);
             SetParameters(item, parameters);
+            // An item that doesn't name itself is shown by its add-in name.
+            if (string.IsNullOrEmpty(item.Text) && item is ToolStripMenuItem)
+                item.Text = ((AddInToolStripItemAttribute)type.GetCustomAttributes(typeof(AddInToolStripItemAttribute), false)[0]).Name;
             return item;
         }
 

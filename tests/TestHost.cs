@@ -1,0 +1,92 @@
+using System;
+using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
+using BRITEZA.RENRILIN.AddIns;
+using BRITEZA.RENRILIN.MVC.AddIn;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>The stand-in host with its window shown, as the example starts it.</summary>
+    public sealed class TestHost : IDisposable
+    {
+        public readonly AddInHost Host = new AddInHost(typeof(FnToolStripItem).Assembly);
+        public readonly Form Window;
+
+        public TestHost()
+        {
+            Window = Host.CreateWindow();
+            Window.Show();
+            Application.DoEvents();
+        }
+
+        public T Open<T>(string document) where T : Control
+        {
+            T view = (T)Host.Open(document);
+            Application.DoEvents();
+            return view;
+        }
+
+        public T Item<T>() where T : ToolStripItem
+        {
+            foreach (Control c in Window.Controls)
+            {
+                ToolStrip strip = c as ToolStrip;
+                if (strip == null)
+                    continue;
+                foreach (ToolStripItem i in strip.Items)
+                {
+                    if (i is T)
+                        return (T)i;
+                    ToolStripMenuItem m = i as ToolStripMenuItem;
+                    if (m != null)
+                        foreach (ToolStripItem d in m.DropDownItems)
+                            if (d is T)
+                                return (T)d;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>The image that a chart shows, drawn again now.</summary>
+        public static Bitmap Image(Control chart)
+        {
+            chart.GetType().GetMethod("Draw", Type.EmptyTypes).Invoke(chart, null);
+            Application.DoEvents();
+            for (Type t = chart.GetType(); t != null; t = t.BaseType)
+            {
+                MethodInfo m = t.GetMethod("GetImage", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (m != null)
+                    return (Bitmap)m.Invoke(chart, null);
+            }
+            return null;
+        }
+
+        /// <summary>The lines of text (bands of pixel rows less than 6 apart) drawn in the colour.</summary>
+        public static int CountBands(Bitmap bmp, Color color)
+        {
+            int bands = 0, last = -100;
+            for (int y = 0; y < bmp.Height; y++)
+            {
+                bool found = false;
+                for (int x = 0; x < bmp.Width && !found; x++)
+                    found = bmp.GetPixel(x, y).ToArgb() == color.ToArgb();
+                if (!found)
+                    continue;
+                if (y - last >= 6)
+                    bands++;
+                last = y;
+            }
+            return bands;
+        }
+
+        public void Dispose()
+        {
+            Window.Dispose();
+            Application.DoEvents();
+        }
+    }
+}
