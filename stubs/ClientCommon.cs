@@ -8,7 +8,7 @@ using BRITEZA.RENRILIN.Entity;
 namespace BRITEZA.RENRILIN.Client.Common
 {
     /// <summary>The securities, markets and bars of stubs/data.</summary>
-    public static class StockDA
+    public static partial class StockDA
     {
         static Dictionary<StockCode, StockData> stocks;
         static List<StockCode> stockCodeList;
@@ -29,7 +29,7 @@ namespace BRITEZA.RENRILIN.Client.Common
                         float last = days.Count > 0 ? Float(days[days.Count - 1][4]) : 0;
                         float prev = days.Count > 1 ? Float(days[days.Count - 2][4]) : last;
                         sd.Set(new StockInfo { StockId = r[1], Symbol = r[2], InstrumentType = (InstrumentType)Enum.Parse(typeof(InstrumentType), r[3]), Decimals = int.Parse(r[4]), PrevClosePx = prev });
-                        sd.Set(new FinancialInfo { OutStandingShares = Double(r[5]), PublicFloatShareQty = Double(r[6]), EarningPerShare = Float(r[7]), MainIncoming = Double(r[8]), TotalProperty = Double(r[9]), NetProfit = Double(r[10]), ReportDate = int.Parse(r[11]) });
+                        sd.Set(new FinancialInfo { OutStandingShares = Double(r[5]), PublicFloatShareQty = Float(r[6]), EarningPerShare = Float(r[7]), MainIncoming = Double(r[8]), TotalProperty = Double(r[9]), NetProfit = Double(r[10]), ReportDate = int.Parse(r[11]) });
                         sd.Set(new QuoteInfo { ListDate = int.Parse(r[12]) });
                         sd.Set(new QuoteSnapShot { LastPx = last });
                         sd.Set(Get(code.Exchange));

@@ -37,6 +37,17 @@ namespace BRITEZA.RENRILIN.Entity
         public override bool Equals(object obj) { return obj is StockCode && Equals((StockCode)obj); }
         public override int GetHashCode() { return ((int)Exchange << 24) ^ (StockId ?? "").GetHashCode(); }
         public override string ToString() { return Exchange + ":" + StockId; }
+        /// <summary>The exchange's index: its first index in stubs/data/stocks.txt.</summary>
+        public static StockCode IndexStockCode(ExchangeType exchange)
+        {
+            foreach (string[] r in StubData.Rows("stocks.txt"))
+            {
+                StockCode code = Parse(r[0] + ":" + r[1]);
+                if (r[3] == "Index" && code.Exchange == exchange)
+                    return code;
+            }
+            return new StockCode(exchange, "");
+        }
         public static StockCode Parse(string text)
         {
             string[] parts = text.Split(':');
@@ -60,7 +71,7 @@ namespace BRITEZA.RENRILIN.Entity
     public class FinancialInfo
     {
         public double OutStandingShares;
-        public double PublicFloatShareQty;
+        public float PublicFloatShareQty;
         public float EarningPerShare;
         public double MainIncoming;
         public double TotalProperty;
@@ -105,6 +116,28 @@ namespace BRITEZA.RENRILIN.Entity
         public double GetTotalPrice()
         {
             return sd.Get<FinancialInfo>().OutStandingShares * sd.Get<QuoteSnapShot>().LastPx;
+        }
+
+        /// <summary>The day's change in percent: last price against the previous close.</summary>
+        public float GetUpDownRadio()
+        {
+            float prev = sd.Get<StockInfo>().PrevClosePx;
+            return prev > 0 ? (sd.Get<QuoteSnapShot>().LastPx - prev) / prev * 100 : 0;
+        }
+
+        /// <summary>The day's range in percent of the previous close, from the last day bar.</summary>
+        public float GetWaveRadio()
+        {
+            KLineData[] kd = Client.Common.StockDA.Load<KLineData>(sd.StockCode);
+            float prev = sd.Get<StockInfo>().PrevClosePx;
+            return kd == null || prev <= 0 ? 0 : (kd[kd.Length - 1].HighPx - kd[kd.Length - 1].LowPx) / prev * 100;
+        }
+
+        /// <summary>A bar's volume as a share of the floating shares.</summary>
+        public float GetHistoryTurnOverRate(KLineData kd)
+        {
+            double shares = sd.Get<FinancialInfo>().PublicFloatShareQty;
+            return shares > 0 ? (float)(kd.TradeQty / shares) : 0;
         }
     }
 

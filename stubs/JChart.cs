@@ -38,6 +38,22 @@ namespace BRITEZA.RENRILIN.Controls
             Invalidate();
         }
 
+        /// <summary>Paints the active objects (cursor, tips) over the image again; from any thread.</summary>
+        public void DrawActiveObjects()
+        {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action(DrawActiveObjects));
+                return;
+            }
+            Invalidate();
+        }
+
+        /// <summary>Paints the active objects over the shown image; each painted area may be told to cacheRectangle.</summary>
+        protected virtual void OnDrawActiveObjects(Graphics g, Action<Rectangle> cacheRectangle)
+        {
+        }
+
         /// <summary>Paints the chart; bounds is the whole client area.</summary>
         protected virtual void OnDraw(Graphics g, RectangleF bounds)
         {
@@ -74,6 +90,7 @@ namespace BRITEZA.RENRILIN.Controls
             Bitmap bmp = GetImage() ?? image;
             if (bmp != null)
                 e.Graphics.DrawImage(bmp, 0, 0);
+            OnDrawActiveObjects(e.Graphics, r => { });
             base.OnPaint(e);
         }
     }

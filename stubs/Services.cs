@@ -27,6 +27,7 @@ namespace BRITEZA.RENRILIN.Remoting
     public interface IRemoting
     {
         Identity Identity { get; }
+        RENRILINFactory RENRILINFactory { get; }
     }
 
     public class Identity
@@ -46,6 +47,7 @@ namespace BRITEZA.RENRILIN.Remoting
         }
 
         public Identity Identity { get; private set; }
+        public RENRILINFactory RENRILINFactory { get; } = new RENRILINFactory();
     }
 }
 

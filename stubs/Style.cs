@@ -47,14 +47,13 @@ namespace BRITEZA.RENRILIN.Entity
             DrawString(text, color, bounds, alignment, DefaultFont, g);
         }
 
-        /// <summary>One line of text, centred vertically in bounds and aligned horizontally.</summary>
+        /// <summary>One line of text at the top of bounds, aligned horizontally.</summary>
         public void DrawString(string text, Color color, RectangleF bounds, StringAlignment alignment, Font font, Graphics g)
         {
             using (StringFormat sf = new StringFormat(StringFormatFlags.NoWrap))
             using (Brush b = new SolidBrush(color))
             {
                 sf.Alignment = alignment;
-                sf.LineAlignment = StringAlignment.Center;
                 g.DrawString(text, font, b, bounds, sf);
             }
         }
@@ -74,6 +73,42 @@ namespace BRITEZA.RENRILIN.Entity
         {
             using (Brush b = new SolidBrush(color))
                 g.FillRectangle(b, bounds);
+        }
+
+        public void FillPolygon(PointF[] points, Color color, Graphics g)
+        {
+            using (Brush b = new SolidBrush(color))
+                g.FillPolygon(b, points);
+        }
+
+        public void DrawLine(PointF p1, PointF p2, Color color, Graphics g)
+        {
+            using (Pen p = new Pen(color))
+                g.DrawLine(p, p1, p2);
+        }
+
+        public void DrawHLine(float y, RectangleF bounds, Color color, Graphics g)
+        {
+            DrawHLine(y, bounds, color, DashStyle.Solid, g);
+        }
+
+        /// <summary>A line at y across bounds.</summary>
+        public void DrawHLine(float y, RectangleF bounds, Color color, DashStyle dashStyle, Graphics g)
+        {
+            using (Pen p = new Pen(color) { DashStyle = dashStyle })
+                g.DrawLine(p, bounds.Left, y, bounds.Right, y);
+        }
+
+        public void DrawVLine(float x, RectangleF bounds, Color color, Graphics g)
+        {
+            DrawVLine(x, bounds, color, DashStyle.Solid, g);
+        }
+
+        /// <summary>A line at x from the top of bounds to its bottom.</summary>
+        public void DrawVLine(float x, RectangleF bounds, Color color, DashStyle dashStyle, Graphics g)
+        {
+            using (Pen p = new Pen(color) { DashStyle = dashStyle })
+                g.DrawLine(p, x, bounds.Top, x, bounds.Bottom);
         }
     }
 }

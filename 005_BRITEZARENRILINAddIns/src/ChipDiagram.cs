@@ -6,7 +6,7 @@ namespace BRITEZA.RENRILIN.AddIns
 {
     /// <summary>
     /// Computes and draws the chip distribution up to the bar at XYStatus.Current, with its date,
-    /// profit share and average cost. The price axis spans only the visible bars Current..End.
+    /// profit share and average cost. The price axis spans only the visible bars Offset..End.
     /// </summary>
     internal class ChipDiagram
     {
@@ -38,6 +38,7 @@ namespace BRITEZA.RENRILIN.AddIns
             this.style = style;
             this.bounds = bounds;
             this.stockData = Client.Common.StockDA.Get(sCode);
+            this.stockInfo = this.stockData.Get<Entity.StockInfo>();
         }
         /// <summary>
         /// 绘制筹码分布图
@@ -50,8 +51,8 @@ namespace BRITEZA.RENRILIN.AddIns
             style.DrawRectangle(bounds, style.ForeColor, g);
             if (XYStatus == null)
                 return;
-            // Draw reads kLineData and XYStatus, so both must be set before it is called.
-            if (kLineData.Data == null)
+            // Nothing but the frame is drawn until bars have arrived.
+            if (kLineData == null || kLineData.Data == null)
                 return;
             Entity.FinancialInfo financialInfo;
             float publicFloatShareQty;
@@ -67,7 +68,7 @@ namespace BRITEZA.RENRILIN.AddIns
                     klineHistoryList.Clear();
                     klineScreenList.Clear();
                     klineToCurrentIndexList.Clear();
-                    int start = xyStatus.Current;
+                    int start = xyStatus.Offset;
                     int end = xyStatus.End;
                     currentKlineIndex = xyStatus.Current;
                     for (int i = 0; i < kLineData.Data.LongLength; i++)
@@ -76,7 +77,7 @@ namespace BRITEZA.RENRILIN.AddIns
                     }
                     if (klineHistoryList.Count > 0)
                     {
-                        // GetRange throws unless Current..End and 0..Current lie inside the bar
+                        // GetRange throws unless Offset..End and 0..Current lie inside the bar
                         // list. Both lists must be filled before the min/max helpers below read
                         // them.
                         klineScreenList = klineHistoryList.GetRange(start, end - start + 1);

@@ -22,9 +22,9 @@ namespace BRITEZA.RENRILIN.AddIns
             remove { bt -= new NotifyEvent(value); }
         }
         /// <summary>
-        /// Url of file for downloading 
+        /// Url of file for downloading (setting AnalysisLineUrl, relative to the program's folder)
         /// </summary>
-        private string url = @"http://service.example/AnalystUpload/Upload/DrawObj.xml";
+        private string url = new Uri(new Uri(AppDomain.CurrentDomain.BaseDirectory), BRITEZA.RENRILIN.Entity.VersionUtility.GetObject<string>("AnalysisLineUrl")).AbsoluteUri;
         /// <summary>
         /// Web client
         /// </summary>

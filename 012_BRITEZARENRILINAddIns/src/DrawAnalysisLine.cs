@@ -236,7 +236,7 @@ namespace BRITEZA.RENRILIN.AddIns
         /// </summary>
         private bool ConvertXtoN(float x, out int date, out int time)
         {
-            int index = XYUtilityEx.GetIndex(x, kLineDiagram.XYStatus.N, kLineDiagram.XYStatus.Offset, kLineDiagram.Bounds);
+            int index = XYUtility.GetIndex(x, kLineDiagram.XYStatus.N, kLineDiagram.XYStatus.Offset, kLineDiagram.Bounds);
 
             if (index < 0 || index >= kLineDiagram.Data.Length)
             {
@@ -255,7 +255,7 @@ namespace BRITEZA.RENRILIN.AddIns
         }
         private bool ConvertYtoP(float y, out float price)
         {
-            price = XYUtilityEx.GetData(y, kLineDiagram.Portions[0].Portion.Range, kLineDiagram.Portions[0].Portion.Offset, kLineDiagram.Portions[0].Portion.Bounds);
+            price = XYUtility.GetData(y, kLineDiagram.Portions[0].Portion.Range, kLineDiagram.Portions[0].Portion.Offset, kLineDiagram.Portions[0].Portion.Bounds);
             return true;
         }
         private bool ConvertNtoX(int date, int time, out float x)
@@ -266,12 +266,12 @@ namespace BRITEZA.RENRILIN.AddIns
             // If no bar matches, FindIndex returns -1, and that index is still converted to an x
             // and reported as success.
             int index = Array.FindIndex<KLineData>(kLineDiagram.Data, data => data.TradeDate == date && data.TradeTime == time);
-            x = XYUtilityEx.GetX(index, kLineDiagram.XYStatus.N, kLineDiagram.XYStatus.Offset, kLineDiagram.Bounds);
+            x = XYUtility.GetX(index, kLineDiagram.XYStatus.N, kLineDiagram.XYStatus.Offset, kLineDiagram.Bounds);
             return true;
         }
         private bool ConvertPtoY(float price, out float y)
         {
-            y = XYUtilityEx.GetY(price, kLineDiagram.Portions[0].Portion.Range, kLineDiagram.Portions[0].Portion.Offset, kLineDiagram.Portions[0].Portion.Bounds);
+            y = XYUtility.GetY(price, kLineDiagram.Portions[0].Portion.Range, kLineDiagram.Portions[0].Portion.Offset, kLineDiagram.Portions[0].Portion.Bounds);
             return true;
             
         }
@@ -393,7 +393,7 @@ namespace BRITEZA.RENRILIN.AddIns
             if (y < Top + 1 || y > Bottom - 1)
                 return 0;
             else
-                return XYUtilityEx.GetData(y, kLineDiagram.Portions[0].Portion.Range, kLineDiagram.Portions[0].Portion.Offset, kLineDiagram.Portions[0].Portion.Bounds);
+                return XYUtility.GetData(y, kLineDiagram.Portions[0].Portion.Range, kLineDiagram.Portions[0].Portion.Offset, kLineDiagram.Portions[0].Portion.Bounds);
         }
 
 

@@ -192,7 +192,7 @@ namespace BRITEZA.RENRILIN.AddIns
                 }
                 if (priceDiffernceDiagram != null)
                 {
-                    priceDiffernceDiagram.StockQuote = value;
+                    priceDiffernceDiagram.StockCode = value;
                 }
                 InitDiagramList();
             }
@@ -326,6 +326,17 @@ namespace BRITEZA.RENRILIN.AddIns
                     default:
                         return kd;
                 }
+            }
+        }
+
+        /// <summary>
+        /// 当前周期的K线数据(XYStatus的索引指向它)
+        /// </summary>
+        public KLineData[] PeriodData
+        {
+            get
+            {
+                return kd;
             }
         }
 
@@ -614,7 +625,7 @@ namespace BRITEZA.RENRILIN.AddIns
                 }
                 if (priceDiffernceDiagram != null)
                 {
-                    priceDiffernceDiagram.Zoom();
+                    priceDiffernceDiagram.Zoom(zoom);
                 }
                 return true;
             }

@@ -5,6 +5,7 @@ using BRITEZA.RENRILIN.Controls;
 using BRITEZA.RENRILIN.Entity;
 using BRITEZA.RENRILIN.AddIn;
 using BRITEZA.IndexCenterCore.Common;
+using StockInfo = BRITEZA.RENRILIN.Entity.StockInfo;
 using System.Windows.Forms;
 
 namespace BRITEZA.RENRILIN.AddIns

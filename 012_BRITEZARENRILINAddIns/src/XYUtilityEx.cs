@@ -7,7 +7,7 @@ namespace BRITEZA.RENRILIN.AddIns
     /// Maps between chart pixels and bar indices or values, assuming bars share the width evenly
     /// and values scale linearly with height.
     /// </summary>
-    public static class XYUtilityEx
+    public static class XYUtility
     {
         public const int N = 20;
 
