@@ -200,7 +200,7 @@ namespace BRITEZA.RENRILIN.AddIn
 {
     public static class Utilities
     {
-        /// <summary>Runs work on a pool thread, then completed (or onError with what work threw) on sync's thread.</summary>
+        /// <summary>Runs work on a pool thread, then completed (or onError with what work threw) on sync's thread once it has a window.</summary>
         public static void ExecuteAsync(System.Action work, System.Action completed, Action<Exception> onError, Control sync)
         {
             ThreadPool.QueueUserWorkItem(state =>
@@ -213,14 +213,18 @@ namespace BRITEZA.RENRILIN.AddIn
                     if (error == null) completed();
                     else if (onError != null) onError(error);
                 };
-                if (sync == null || sync.IsDisposed)
+                if (sync == null)
                 {
                     done();
                     return;
                 }
+                // A control closed meanwhile takes no answer.
+                if (sync.IsDisposed)
+                    return;
                 if (sync.IsHandleCreated)
                 {
-                    sync.BeginInvoke(done);
+                    try { sync.BeginInvoke(done); }
+                    catch (InvalidOperationException) { }
                     return;
                 }
                 EventHandler created = null;

@@ -355,7 +355,7 @@ namespace BRITEZA.RENRILIN.AddIns
                                     && i != index)
                                 {
                                     int high, low;
-                                    GetHLPriceIndex(kd, i, index, out high, out low);
+                                    GetHLPriceIndex(kd, i + 1, index, out high, out low);
                                     if (high != -1)
                                     {
                                         td.HighPx = kd[high].HighPx;
@@ -387,7 +387,7 @@ namespace BRITEZA.RENRILIN.AddIns
                                 if (ts2.Days >= 7 || !IsPreviousDay(tmp, kd[index].GetDate()))
                                 {
                                     int high, low;
-                                    GetHLPriceIndex(kd, i, index, out high, out low);
+                                    GetHLPriceIndex(kd, i + 1, index, out high, out low);
                                     if (high != -1)
                                     {
                                         td.HighPx = kd[high].HighPx;
@@ -413,7 +413,7 @@ namespace BRITEZA.RENRILIN.AddIns
                                 if (!(tmp.Year == td.GetDate().Year && tmp.Month == td.GetDate().Month))
                                 {
                                     int high, low;
-                                    GetHLPriceIndex(kd, i, index, out high, out low);
+                                    GetHLPriceIndex(kd, i + 1, index, out high, out low);
                                     if (high != -1)
                                     {
                                         td.HighPx = kd[high].HighPx;
@@ -450,6 +450,8 @@ namespace BRITEZA.RENRILIN.AddIns
                                         td.LowPx = kd[low].LowPx;
                                     }
                                     td.OpenPx = kd[i].OpenPx;
+                                    td.TradeQty += kd[i].TradeQty;
+                                    td.TradeValue += kd[i].TradeValue;
                                     data.Add(td);
                                     continue;
                                 }
@@ -461,7 +463,7 @@ namespace BRITEZA.RENRILIN.AddIns
                                 if (!(tmp.Year == td.GetDate().Year))
                                 {
                                     int high, low;
-                                    GetHLPriceIndex(kd, i, index, out high, out low);
+                                    GetHLPriceIndex(kd, i + 1, index, out high, out low);
                                     if (high != -1)
                                     {
                                         td.HighPx = kd[high].HighPx;
@@ -497,6 +499,8 @@ namespace BRITEZA.RENRILIN.AddIns
                                         td.LowPx = kd[low].LowPx;
                                     }
                                     td.OpenPx = kd[i].OpenPx;
+                                    td.TradeQty += kd[i].TradeQty;
+                                    td.TradeValue += kd[i].TradeValue;
                                     data.Add(td);
                                     continue;
                                 }

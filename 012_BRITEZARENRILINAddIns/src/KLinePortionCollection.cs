@@ -193,10 +193,10 @@ namespace BRITEZA.RENRILIN.AddIns {
 			                     p.Portion.Bounds = new RectangleF(p.Portion.Bounds.X, p.Portion.Bounds.Y, bounds.Width, p.Portion.Bounds.Height);
 			                 });
 
-		    // Exact float match, so any height change or empty pane lays everything out again and
-		    // drops dragged proportions. Pane 0 gets two shares, others one: height 400 with 3
-		    // panes gives 0-200, 200-300, 300-400.
-		    if (portions.Exists(p => p.Portion.Bounds.IsEmpty) || height != bounds.Height) {
+		    // Matched to half a pixel (the float error of SetSplitter's scaling), so any height
+		    // change or empty pane lays everything out again and drops dragged proportions. Pane 0
+		    // gets two shares, others one: height 400 with 3 panes gives 0-200, 200-300, 300-400.
+		    if (portions.Exists(p => p.Portion.Bounds.IsEmpty) || Math.Abs(height - bounds.Height) > 0.5f) {
 				float h = bounds.Height / (portions.Count + 1);
 				portions[0].Portion.Bounds = new RectangleF(bounds.X, bounds.Y, bounds.Width, h * 2);
 				for (int i = 1; i < portions.Count; i++) {
