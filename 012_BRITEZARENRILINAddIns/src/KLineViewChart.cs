@@ -21,7 +21,7 @@ namespace BRITEZA.RENRILIN.AddIns
         #region 成员变量
 
         Style style;
-        StockCode stockCode = new StockCode(ExchangeType.SH, "600000");
+        StockCode stockCode;
         ActionStatus actionStatus = ActionStatus.None;
         KLineDiagram diagram;
         DrawAnalysisLine drawLines;
@@ -31,11 +31,13 @@ namespace BRITEZA.RENRILIN.AddIns
         public KLineView()
         {
             diagram = new KLineDiagram(this);
+            stockCode = diagram.StockCode;
             drawLines = new DrawAnalysisLine(this, diagram);
             diagram.XYStatusChanged += (sender, e) => PublishXYStatus();
             ContextMenuStrip = new ContextMenuStrip();
             ContextMenuStrip.Opening += (sender, e) => AppendContextMenuStrip(ContextMenuStrip);
-            LoadData();
+            // 代码即图形的默认代码，只给数据；信息地雷在首次绘制时(依赖属性已设)请求
+            diagram.Data = StockDA.Load<KLineData>(stockCode);
         }
 
         #region 依赖属性
@@ -43,11 +45,7 @@ namespace BRITEZA.RENRILIN.AddIns
         [Dependency]
         public Style Style
         {
-            set
-            {
-                style = value;
-                Draw();
-            }
+            set { style = value; }
         }
 
         [Dependency]
