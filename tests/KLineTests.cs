@@ -25,7 +25,6 @@ namespace Tests
         internal static void Mouse(Control v, string what, MouseButtons button, int x, int y)
         {
             typeof(Control).GetMethod("On" + what, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, new object[] { new MouseEventArgs(button, what == "MouseDoubleClick" ? 2 : 1, x, y, 0) });
-            Application.DoEvents();
         }
 
         /// <summary>Opens the chart's menu and clicks the item at the path.</summary>
@@ -94,6 +93,8 @@ namespace Tests
                 Assert.Equal(new StockCode(ExchangeType.SH, "600036"), v.StockCode);
                 Assert.Equal(v.StockCode, chip.StockCode);
                 Assert.Equal(v.StockCode, last.Data.StockCode);
+                FinancialInfoTests.Key(chip, Keys.PageDown);
+                Assert.Equal(new StockCode(ExchangeType.SH, "601318"), v.StockCode);
 
                 Menu(v, "周期", "周");
                 Assert.Equal(50, last.Data.Data.Length);
@@ -118,18 +119,24 @@ namespace Tests
         }
 
         [Fact]
-        public void ArrowsShowTheCursorAndFloatingWindowUpDownZoomHomeEndMoveEscHides()
+        public void ADoubleClickOrAnArrowShowsTheCursorAndFloatingWindowUpDownZoomHomeEndMoveEscHides()
         {
             using (TestHost t = new TestHost())
             {
                 KLineView v = t.Open<KLineView>("K线图 StockCode=SH:600000");
                 XYStatus xy = Status(v);
-                FinancialInfoTests.Key(v, Keys.Right);
+                // No events are let through before the last check: the real pointer over the chart moves
+                // the cursor too.
+                Mouse(v, "MouseMove", MouseButtons.None, 60, 200);
+                Assert.Equal(XYUtility.GetIndex(60, 120, 130, Pane(v, 0)), xy.Current);
+                Mouse(v, "MouseDoubleClick", MouseButtons.Left, 60, 200);
                 KLineFloat fly = Application.OpenForms.OfType<KLineFloat>().Single();
                 Assert.True(fly.Visible);
+                FinancialInfoTests.Key(v, Keys.Escape);
+                Assert.False(fly.Visible);
+                FinancialInfoTests.Key(v, Keys.Right);
+                Assert.True(fly.Visible);
                 Assert.Equal(249, xy.Current);
-                Application.DoEvents();
-                Assert.Equal(10 * S.RowHeight, fly.ClientSize.Height);
                 FinancialInfoTests.Key(v, Keys.Left);
                 Assert.Equal(248, xy.Current);
                 FinancialInfoTests.Key(v, Keys.Up);
@@ -141,6 +148,8 @@ namespace Tests
                 Assert.Equal(249, xy.Current);
                 FinancialInfoTests.Key(v, Keys.Down);
                 Assert.Equal(120, xy.N);
+                Application.DoEvents();
+                Assert.Equal(10 * S.RowHeight, fly.ClientSize.Height);
                 FinancialInfoTests.Key(v, Keys.Escape);
                 Assert.False(fly.Visible);
             }
