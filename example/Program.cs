@@ -16,7 +16,11 @@ static class Program
         Application.EnableVisualStyles();
         AddInHost host = new AddInHost(typeof(FnToolStripItem).Assembly);
         Form form = host.CreateWindow();
-        ((ToolStrip)form.Controls["tools"]).Items.Add(new ToolStripControlHost(new Dot { Size = new Size(14, 14), FillColor = Color.LimeGreen }));
+        // A Dot at the right of the menu bar.
+        Dot dot = new Dot { Size = new Size(14, 14), FillColor = Color.LimeGreen, Anchor = AnchorStyles.Top | AnchorStyles.Right };
+        dot.Location = new Point(form.ClientSize.Width - 24, 5);
+        form.Controls.Add(dot);
+        dot.BringToFront();
         string[] documents = args.Length > 0 ? args : File.Exists(AddInHost.DocumentsFile) ? File.ReadAllLines(AddInHost.DocumentsFile) : new string[0];
         form.Shown += (s, e) =>
         {

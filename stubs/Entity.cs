@@ -36,7 +36,8 @@ namespace BRITEZA.RENRILIN.Entity
         public bool Equals(ExchangeType exchange, string stockId) { return Exchange == exchange && StockId == stockId; }
         public override bool Equals(object obj) { return obj is StockCode && Equals((StockCode)obj); }
         public override int GetHashCode() { return ((int)Exchange << 24) ^ (StockId ?? "").GetHashCode(); }
-        public override string ToString() { return Exchange + ":" + StockId; }
+        public override string ToString() { return Names[(int)Exchange] + ":" + StockId; }
+        static readonly string[] Names = { "None", "SH", "SZ", "GZQH", "OF", "HK", "HGT", "CombinationIndex" };
         public static StockCode Parse(string text)
         {
             string[] parts = text.Split(':');

@@ -214,7 +214,7 @@ namespace BRITEZA.RENRILIN.MVC.AddIn
         {
             Form form = new Form { Text = "行情", Width = 1200, Height = 760, Icon = VersionUtility.GetObject<System.Drawing.Icon>("logo") };
             MenuStrip menu = new MenuStrip();
-            ToolStrip tools = new ToolStrip { Name = "tools" };
+            ToolStrip tools = new ToolStrip { Name = "tools", GripStyle = ToolStripGripStyle.Hidden };
             foreach (string[] r in StubData.Rows("layout.txt"))
             {
                 ToolStripItem item = CreateToolStripItem(r[1], r.Length > 2 ? r[2] : "");
@@ -230,6 +230,18 @@ namespace BRITEZA.RENRILIN.MVC.AddIn
                     menu.Items.Add(owner = new ToolStripMenuItem(r[0]));
                 owner.DropDownItems.Add(item);
             }
+            // Like the .NET Framework's tool strip layout, read the size of items that don't size themselves (Mono's doesn't).
+            bool sizing = false;
+            tools.Layout += (s, e) =>
+            {
+                if (sizing)
+                    return;
+                sizing = true;
+                foreach (ToolStripItem i in tools.Items)
+                    if (!i.AutoSize)
+                        i.Size = i.Size;
+                sizing = false;
+            };
             form.Controls.Add(DocumentArea);
             form.Controls.Add(tools);
             form.Controls.Add(menu);

@@ -30,7 +30,7 @@ namespace BRITEZA.RENRILIN.AddIns
                         width += control.Width;
                     }
                 }
-                Width = Owner.Width - width;
+                base.Size = new Size(Owner.Width - width, base.Size.Height);
                 return base.Size;
             }
             set
