@@ -12,6 +12,7 @@ using System.ComponentModel;
 using BRITEZA.RENRILIN.MVC.EventBroker;
 using BRITEZA.RENRILIN.Entity;
 using BRITEZA.RENRILIN.Client.Common;
+using StockInfo = BRITEZA.IndexCenterCore.Common.StockInfo;
 
 
 namespace BRITEZA.RENRILIN.AddIns
