@@ -108,7 +108,7 @@ namespace BRITEZA.RENRILIN.Entity
         }
     }
 
-    /// <summary>Settings and images of the client by key: stubs/data/settings.txt and stubs/data/images.</summary>
+    /// <summary>Settings and images of the client by key: stubs/data/settings.txt ({data} in a value is the data folder) and stubs/data/images.</summary>
     public static class VersionUtility
     {
         public static T GetObject<T>(string key)
@@ -137,7 +137,7 @@ namespace BRITEZA.RENRILIN.Entity
                 {
                     settings = new Dictionary<string, string>();
                     foreach (string[] row in StubData.Rows("settings.txt"))
-                        settings[row[0]] = row.Length > 1 ? row[1] : "";
+                        settings[row[0]] = row.Length > 1 ? row[1].Replace("{data}", StubData.Dir) : "";
                 }
                 return settings;
             }
