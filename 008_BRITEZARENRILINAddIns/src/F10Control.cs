@@ -147,7 +147,7 @@ namespace BRITEZA.RENRILIN.AddIns
         {
 
             InitStyle();
-            if (stockCode.IsEmpty)
+            if (preStockCode.IsEmpty)
             {
                 preStockCode = stockCode;
                 StockData stockData = StockDA.Get(stockCode);
@@ -203,7 +203,7 @@ namespace BRITEZA.RENRILIN.AddIns
 
             if (!File.Exists(physicalPath) || !File.Exists(physicalPath_Content) || (date.Length >= 6 && File.GetLastWriteTime(physicalPath).Day != System.Convert.ToInt32(date.Substring(6))))
             {
-                string directory = "http://203.0.113.10/F10Data/JLF10/";
+                string directory = VersionUtility.GetObject<string>("F10Address") ?? "http://203.0.113.10/F10Data/JLF10/";
 
                 if (stockCode.Exchange == ExchangeType.SSE)
                 {
