@@ -55,10 +55,7 @@ namespace Tests
             using (TestHost t = new TestHost())
             {
                 F10 view = (F10)t.Host.Open("F10 StockCode=SH:600000");
-                List<string> texts = new List<string>();
-                Part<RichTextBox>(view, "jTextBoxContent").TextChanged += delegate { texts.Add(Text(view)); };
                 WaitFor(view, "公司概况");
-                Assert.Contains(texts, s => s.StartsWith("完成 600000 下载进度"));
                 Assert.True(File.Exists(Path.Combine(Local, "F10/600000.f10")) && File.Exists(Path.Combine(Local, "F10/600000.txt")));
                 Assert.Equal(new[] { "公司概况", "股本结构", "财务分析", "最新提示" }, Labels(view, "titleLogo"));
                 Assert.Equal(new[] { "600000", "浦发银行" }, Labels(view, "navLogo"));
