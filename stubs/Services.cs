@@ -13,6 +13,8 @@ namespace BRITEZA.RENRILIN.Entity.Interface
     {
         bool IsAuthenicated { get; }
         void Disconnect();
+        void Request(int command, byte[] body);
+        void RequestMinuteData(ExchangeType exchange, string stockId, int start);
     }
 
     public interface IBusiness
@@ -33,7 +35,15 @@ namespace BRITEZA.RENRILIN.Remoting
     {
         public string UserID;
         public string UserName;
+        public Right Right;
     }
+
+    public class Right
+    {
+        public UserDataLevel DataLevel;
+    }
+
+    public enum UserDataLevel { Level1 = 1, Level2 = 2 }
 
     /// <summary>The signed-in user: the row of stubs/data/users.txt named by STUB_USER, else the first.</summary>
     public class Remoting : IRemoting
@@ -42,7 +52,7 @@ namespace BRITEZA.RENRILIN.Remoting
         {
             string wanted = Environment.GetEnvironmentVariable("STUB_USER");
             string[] row = StubData.Rows("users.txt").FirstOrDefault(r => string.IsNullOrEmpty(wanted) || r[0] == wanted);
-            Identity = new Identity { UserID = row[0], UserName = row[1] };
+            Identity = new Identity { UserID = row[0], UserName = row[1], Right = new Right { DataLevel = (UserDataLevel)Enum.Parse(typeof(UserDataLevel), row[2]) } };
         }
 
         public Identity Identity { get; private set; }
@@ -51,8 +61,8 @@ namespace BRITEZA.RENRILIN.Remoting
 
 namespace BRITEZA.RENRILIN.Client.Common
 {
-    /// <summary>The quote service; connecting is in-process, the answers come from stubs/data.</summary>
-    public class StockQuoteService : IStockQuote
+    /// <summary>The quote service; connecting is in-process, the answers come from stubs/data (QuoteService.cs).</summary>
+    public partial class StockQuoteService : IStockQuote
     {
         public const string Topic = "topic://BRITEZA.RENRILIN.Interface/StockQuote/";
         readonly EventHub broker;
@@ -77,6 +87,7 @@ namespace BRITEZA.RENRILIN.Client.Common
         {
             IsAuthenicated = true;
             broker.Publish(Topic + "Authenicated", this, EventArgs.Empty);
+            broker.Publish(StockQuoteTopicNames.QuoteDataUpdate, this, EventArgs.Empty);
         }
 
         public void Disconnect()

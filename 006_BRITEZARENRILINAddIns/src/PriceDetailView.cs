@@ -148,7 +148,7 @@ namespace BRITEZA.RENRILIN.AddIns
                             // Twelve bytes is six UTF-16 characters, e.g. "600000". This matches
                             // the 12-byte Encoding.Unicode read in OnResponsed.
                             ms.Write(UnicodeUtility.GetBytes(stockCode.StockId, 12), 0, 12);
-                            stockQuote.Request(21007, ms.ToArray());
+                            stockQuote.Request(20007, ms.ToArray());
                         }
                         else
                         {

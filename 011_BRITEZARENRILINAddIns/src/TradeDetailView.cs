@@ -11,6 +11,7 @@ using BRITEZA.RENRILIN.Entity.Interface;
 using BRITEZA.RENRILIN.IoC;
 using BRITEZA.RENRILIN.MVC.EventBroker;
 using BRITEZA.RENRILIN.Remoting;
+using BRITEZA.RENRILIN.Controls;
 
 using BRITEZA.RENRILIN.Client.Common;
 
