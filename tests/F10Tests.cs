@@ -50,7 +50,7 @@ namespace Tests
         }
 
         [Fact]
-        public void DownloadsTheMissingFilesShowingProgressThenShowsTheTitlesAndTheFirstCategory()
+        public void DownloadsTheMissingFilesThenShowsTheTitlesAndTheFirstCategory()
         {
             using (TestHost t = new TestHost())
             {
