@@ -91,8 +91,8 @@ namespace Tests
                 Click(Part<Control>(view, "changeLogo").Controls[0].Controls[0]);
                 Click(Part<Control>(view, "changeLogo").Controls[0].Controls[0]);
                 WaitFor(view, "合约概况");
-                Assert.Equal(new StockCode(ExchangeType.GZQH, "AUTD"), view.StockCode);
-                Assert.Equal(new[] { "AUTD", "黄金延期" }, Labels(view, "navLogo"));
+                Assert.Equal(new StockCode(ExchangeType.GZQH, "AU9999"), view.StockCode);
+                Assert.Equal(new[] { "AU9999", "黄金延期" }, Labels(view, "navLogo"));
             }
         }
 

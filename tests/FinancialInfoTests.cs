@@ -40,7 +40,7 @@ namespace Tests
                 Assert.Equal(new StockCode(ExchangeType.SH, "600036"), first.StockCode);
                 Assert.Equal(first.StockCode, second.StockCode);
                 typeof(Control).GetMethod("OnMouseWheel", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(first, new object[] { new MouseEventArgs(MouseButtons.None, 0, 0, 0, 240) });
-                Assert.Equal(new StockCode(ExchangeType.GZQH, "AUTD"), first.StockCode);
+                Assert.Equal(new StockCode(ExchangeType.GZQH, "AU9999"), first.StockCode);
                 Assert.Equal(first.StockCode, second.StockCode);
             }
         }
