@@ -71,6 +71,14 @@ namespace BRITEZA.RENRILIN.Client.Common
             return list[((i + n) % list.Count + list.Count) % list.Count];
         }
 
+        /// <summary>Makes list the stock list that Next walks.</summary>
+        public static void ResetStockCodeList(List<StockCode> list)
+        {
+            if (stocks == null)
+                stocks = Stocks;
+            stockCodeList = list;
+        }
+
         static List<StockCode> StockCodeList
         {
             get

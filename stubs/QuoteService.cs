@@ -14,7 +14,8 @@ namespace BRITEZA.RENRILIN.Client.Common
     {
         /// <summary>
         /// Answers at once on the Responsed topic. A body starts with the exchange byte and the 12-byte code, and so
-        /// does the answer; a security without ticks, or a command not known here, gets Usable = false.
+        /// does the answer; a security without ticks, or a command not known here, gets Usable = false. A blank code asks
+        /// about the whole exchange.
         /// </summary>
         public void Request(int command, byte[] body)
         {
@@ -24,7 +25,7 @@ namespace BRITEZA.RENRILIN.Client.Common
             using (MemoryStream ms = new MemoryStream())
             {
                 ms.Write(body, 0, 13);
-                rd.Usable = ticks.Count > 0 && Answer(command, ticks, body, ms);
+                rd.Usable = (ticks.Count > 0 || code.IsEmpty) && Answer(command, ticks, body, ms);
                 rd.Body = ms.ToArray();
             }
             broker.Publish(StockQuoteTopicNames.Responsed, this, new ResponseEventArgs<ResponseData>(rd));
@@ -47,6 +48,9 @@ namespace BRITEZA.RENRILIN.Client.Common
                     return true;
                 case 20007:
                     PriceDetailGZQH(ticks, ms);
+                    return true;
+                case 90012:
+                    Ranks(body, ms);
                     return true;
                 default:
                     return false;

@@ -244,9 +244,6 @@ namespace BRITEZA.RENRILIN.AddIns
             style.DrawString(RankConst.RankingTypeList[rank.RankingType], style.OtherColor, rect, StringAlignment.Center, g);
             if(focusModule == (int)rank.RankingType)
             {
-                // Indexes Items by the clamped focusRow, so the list must hold at least that many
-                // items.
-                focusStockId = rank.Items[focusRow - 1].StockId;
                 style.DrawRectangle(rf, style.HotColor, g);
                 // The highlight is offset by focusRow rows from the title line, so row 1 sits
                 // directly under the title.
@@ -262,6 +259,9 @@ namespace BRITEZA.RENRILIN.AddIns
                 if (null != sd)
                 {
                     StockInfo si = sd.Get<StockInfo>();
+                    // The focused stock is the one on the highlighted row, items without data skipped.
+                    if (focusModule == (int)rank.RankingType && count == focusRow)
+                        focusStockId = item.StockId;
                     // Shanghai indexes show three decimals; everything else shows two.
                     if (si.InstrumentType == InstrumentType.Index && exchange == ExchangeType.SH)
                         decimals = 3;
