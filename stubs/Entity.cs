@@ -36,7 +36,8 @@ namespace BRITEZA.RENRILIN.Entity
         public bool Equals(ExchangeType exchange, string stockId) { return Exchange == exchange && StockId == stockId; }
         public override bool Equals(object obj) { return obj is StockCode && Equals((StockCode)obj); }
         public override int GetHashCode() { return ((int)Exchange << 24) ^ (StockId ?? "").GetHashCode(); }
-        public override string ToString() { return Exchange + ":" + StockId; }
+        public override string ToString() { return Names[(int)Exchange] + ":" + StockId; }
+        static readonly string[] Names = { "None", "SH", "SZ", "GZQH", "OF", "HK", "HGT", "CombinationIndex" };
         /// <summary>The exchange's index: its first index in stubs/data/stocks.txt.</summary>
         public static StockCode IndexStockCode(ExchangeType exchange)
         {
@@ -141,7 +142,7 @@ namespace BRITEZA.RENRILIN.Entity
         }
     }
 
-    /// <summary>Settings and images of the client by key: stubs/data/settings.txt and stubs/data/images.</summary>
+    /// <summary>Settings and images of the client by key: stubs/data/settings.txt ({data} in a value is the data folder) and stubs/data/images.</summary>
     public static class VersionUtility
     {
         public static T GetObject<T>(string key)
@@ -170,7 +171,7 @@ namespace BRITEZA.RENRILIN.Entity
                 {
                     settings = new Dictionary<string, string>();
                     foreach (string[] row in StubData.Rows("settings.txt"))
-                        settings[row[0]] = row.Length > 1 ? row[1] : "";
+                        settings[row[0]] = row.Length > 1 ? row[1].Replace("{data}", StubData.Dir) : "";
                 }
                 return settings;
             }

@@ -212,11 +212,6 @@ namespace BRITEZA.IndexCenterCore.Common
         public override void GetRange(ref float min, ref float max, int offset, int end) { }
     }
 
-    /// <summary>A security as the engine names it (only the type is used here).</summary>
-    public class StockInfo
-    {
-    }
-
     /// <summary>An indicator's result: what to paint, the output lines and the fixed axis values.</summary>
     public class IndexResultSet
     {

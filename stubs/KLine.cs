@@ -1,4 +1,4 @@
-// Stand-in for the client's chart entities (KLineData, XYStatus, PortionInfo, StockBonus, StockItem, KLineEntity), StockDA.Load, DataConfig and Utilities.ExecuteAsync.
+// Stand-in for the client's chart entities (KLineData, XYStatus, PortionInfo, StockBonus, KLineEntity), StockDA.Load, DataConfig and Utilities.ExecuteAsync.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -131,13 +131,6 @@ namespace BRITEZA.RENRILIN.Entity
         {
             return Items.FindIndex(i => i.ExDate >= date);
         }
-    }
-
-    public class StockItem<T>
-    {
-        public StockItem(StockCode stockCode, T data) { StockCode = stockCode; Data = data; }
-        public StockCode StockCode { get; set; }
-        public T Data { get; set; }
     }
 
     /// <summary>The bars a chart shows and its cursor status.</summary>

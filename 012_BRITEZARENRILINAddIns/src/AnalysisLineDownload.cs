@@ -22,9 +22,9 @@ namespace BRITEZA.RENRILIN.AddIns
             remove { bt -= new NotifyEvent(value); }
         }
         /// <summary>
-        /// Url of file for downloading (setting AnalysisLineUrl, relative to the program's folder)
+        /// Url of file for downloading (setting AnalysisLineUrl)
         /// </summary>
-        private string url = new Uri(new Uri(AppDomain.CurrentDomain.BaseDirectory), BRITEZA.RENRILIN.Entity.VersionUtility.GetObject<string>("AnalysisLineUrl")).AbsoluteUri;
+        private string url = BRITEZA.RENRILIN.Entity.VersionUtility.GetObject<string>("AnalysisLineUrl");
         /// <summary>
         /// Web client
         /// </summary>

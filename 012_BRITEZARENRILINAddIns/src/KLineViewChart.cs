@@ -138,7 +138,7 @@ namespace BRITEZA.RENRILIN.AddIns
         {
             if (XYStatusChanged != null && diagram.PeriodData != null)
             {
-                XYStatusChanged(this, new DataEventArgs<KLineEntity>(new KLineEntity(new StockItem<KLineData[]>(stockCode, diagram.PeriodData), diagram.XYStatus)));
+                XYStatusChanged(this, new DataEventArgs<KLineEntity>(new KLineEntity(new StockItem<KLineData[]> { StockCode = stockCode, Data = diagram.PeriodData }, diagram.XYStatus)));
             }
         }
 
