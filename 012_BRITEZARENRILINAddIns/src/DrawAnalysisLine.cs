@@ -96,9 +96,9 @@ namespace BRITEZA.RENRILIN.AddIns
             kDig.PeriodsChanged += (sender, e) =>
             {
                 drawInfoObj.DataPeriods = (DataPeriods)kDig.Periods;
-
-                // Marks are stored by date and time, so a period change only needs a redraw of the
-                // tier.
+                // Marks are filed by period too, so the objects take the marks of the new period
+                // (new marks are filed under it) before the tier is redrawn.
+                drawCenter.CodeNumChanged(this);
                 view.DrawTier();
             };
             kDig.PortionBoundsChanged += (sender, e) =>
@@ -107,6 +107,17 @@ namespace BRITEZA.RENRILIN.AddIns
                 SetBounds(kLineView.Bounds);
                 SetData();
                 view.DrawTier();
+            };
+            // A note ends (Enter, Esc or deselection) with the center set back to dmNone through its
+            // field, so the view leaves the drawing status here.
+            drawCenter.KillFocus += (sender) =>
+            {
+                if (DrawLineMode == AnalysisLineMode.dmNone && kLineView.ActionStatus == ActionStatus.DrawLine)
+                {
+                    Visible = false;
+                    kLineView.ActionStatus = lastActionStatus;
+                    kLineView.Cursor = operCursor;
+                }
             };
             //个股切换
             view.StockChanged += (sender, target) =>
@@ -238,7 +249,7 @@ namespace BRITEZA.RENRILIN.AddIns
         {
             int index = XYUtility.GetIndex(x, kLineDiagram.XYStatus.N, kLineDiagram.XYStatus.Offset, kLineDiagram.Bounds);
 
-            if (index < 0 || index >= kLineDiagram.Data.Length)
+            if (index < 0 || index >= kLineDiagram.PeriodData.Length)
             {
 
                 date = 0;
@@ -247,8 +258,8 @@ namespace BRITEZA.RENRILIN.AddIns
             }
             else
             {
-                date = kLineDiagram.Data[index].TradeDate;
-                time = kLineDiagram.Data[index].TradeTime;
+                date = kLineDiagram.PeriodData[index].TradeDate;
+                time = kLineDiagram.PeriodData[index].TradeTime;
                 return true;
             }
 
@@ -261,11 +272,11 @@ namespace BRITEZA.RENRILIN.AddIns
         private bool ConvertNtoX(int date, int time, out float x)
         {
             x = 0;
-            if (kLineDiagram.Data == null)
+            if (kLineDiagram.PeriodData == null)
                 return false;
             // If no bar matches, FindIndex returns -1, and that index is still converted to an x
             // and reported as success.
-            int index = Array.FindIndex<KLineData>(kLineDiagram.Data, data => data.TradeDate == date && data.TradeTime == time);
+            int index = Array.FindIndex<KLineData>(kLineDiagram.PeriodData, data => data.TradeDate == date && data.TradeTime == time);
             x = XYUtility.GetX(index, kLineDiagram.XYStatus.N, kLineDiagram.XYStatus.Offset, kLineDiagram.Bounds);
             return true;
         }
@@ -277,9 +288,9 @@ namespace BRITEZA.RENRILIN.AddIns
         }
         private bool ContainsData(int date, int time)
         {
-            if (kLineDiagram.Data == null)
+            if (kLineDiagram.PeriodData == null)
                 return false;
-            int index = Array.FindIndex<KLineData>(kLineDiagram.Data, data => data.TradeDate == date && data.TradeTime == time);
+            int index = Array.FindIndex<KLineData>(kLineDiagram.PeriodData, data => data.TradeDate == date && data.TradeTime == time);
             return index >= 0;
         }
         /// <summary>
@@ -288,10 +299,10 @@ namespace BRITEZA.RENRILIN.AddIns
         /// </summary>
         private bool EOF(int date, int time)
         {
-            if (kLineDiagram.Data == null || kLineDiagram.Data.Length == 0)
+            if (kLineDiagram.PeriodData == null || kLineDiagram.PeriodData.Length == 0)
                 return false;
-            return date == kLineDiagram.Data[kLineDiagram.Data.Length - 1].TradeDate
-                && time == kLineDiagram.Data[kLineDiagram.Data.Length - 1].TradeTime;
+            return date == kLineDiagram.PeriodData[kLineDiagram.PeriodData.Length - 1].TradeDate
+                && time == kLineDiagram.PeriodData[kLineDiagram.PeriodData.Length - 1].TradeTime;
         }
         /// <summary>
         /// Returns true only for the date and time of the first loaded bar; false when there is no
@@ -299,10 +310,10 @@ namespace BRITEZA.RENRILIN.AddIns
         /// </summary>
         private bool BOF(int date, int time)
         {
-            if (kLineDiagram.Data == null || kLineDiagram.Data.Length == 0)
+            if (kLineDiagram.PeriodData == null || kLineDiagram.PeriodData.Length == 0)
                 return false;
-            return date == kLineDiagram.Data[0].TradeDate
-                && time == kLineDiagram.Data[0].TradeTime;
+            return date == kLineDiagram.PeriodData[0].TradeDate
+                && time == kLineDiagram.PeriodData[0].TradeTime;
         }
         #endregion
 

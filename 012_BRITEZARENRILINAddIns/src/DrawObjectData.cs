@@ -47,10 +47,10 @@ namespace BRITEZA.RENRILIN.AddIns
 		public TDrawInfoObj()
 		{
             securityData = new StockCode(ExchangeType.SH, "600000");
-            // Both paths depend on the working directory at the time of construction, not on the
-            // program's location.
+            // The user file depends on the working directory at the time of construction; the
+            // system file is read where the download puts it, beside the program.
             DataDocFile = Environment.CurrentDirectory + "\\DrawObj.xml";
-            SysDataDocFile = Environment.CurrentDirectory + "\\SysDrawObj.xml";
+            SysDataDocFile = AppDomain.CurrentDomain.BaseDirectory + "SysDrawObj.xml";
 		}
 		
 		public StockCode SecurityData
@@ -1141,6 +1141,12 @@ namespace BRITEZA.RENRILIN.AddIns
                         dataCol.Data.Add(data);
                     }
                 }
+                else
+                {
+                    // An empty element (a period left without marks) does not end the walk:
+                    // its siblings are read.
+                    LoadStockLineObjData(canEdit, node.NextSibling, ref tag);
+                }
             }
         }
 
@@ -1254,6 +1260,8 @@ namespace BRITEZA.RENRILIN.AddIns
             int tag = 0;
             if (SysDrawObjectNode != null)
                 LoadStockLineObjData(false, SysDrawObjectNode.FirstChild, ref tag);
+            // The system marks may bring the first collection of the chart shown.
+            ResetCurrInnerIDPos();
         }
         #endregion
 

@@ -1,0 +1,277 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml;
+using BRITEZA.RENRILIN.AddIns;
+using BRITEZA.RENRILIN.Entity;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The drawing tools of the chart. Each test starts with no user file and no downloaded analyst file, and with the
+    /// drawing center made again, as at a start of the program; it removes what it wrote.
+    /// </summary>
+    public class DrawLineTests : IDisposable
+    {
+        static readonly string Sys = AppDomain.CurrentDomain.BaseDirectory + "SysDrawObj.xml";
+        static readonly string User = Path.Combine(Environment.CurrentDirectory, "DrawObj.xml");
+        static readonly Color Mark = Color.Yellow;
+
+        public DrawLineTests()
+        {
+            Dispose();
+        }
+
+        public void Dispose()
+        {
+            Restart();
+            foreach (string file in new[] { User, Sys, Sys + ".tmp" })
+                File.Delete(file);
+        }
+
+        /// <summary>The next chart makes the drawing center again and loads the files, as after a start.</summary>
+        static void Restart()
+        {
+            foreach (Type type in new[] { typeof(TDrawCenter), typeof(TDrawInfoObj) })
+                type.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        }
+
+        static void Wait(Func<bool> done)
+        {
+            for (int i = 0; i < 100 && !done(); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            Assert.True(done());
+        }
+
+        /// <summary>A chart whose analyst lines are downloaded.</summary>
+        static KLineView Open(TestHost t, string code)
+        {
+            KLineView v = t.Open<KLineView>("K线图 StockCode=" + code);
+            Wait(() => File.Exists(Sys) && !File.Exists(Sys + ".tmp"));
+            TestHost.Image(v);
+            return v;
+        }
+
+        /// <summary>Opens the chart's menu and clicks the item at the path.</summary>
+        static void Menu(KLineView v, params string[] path)
+        {
+
+            v.ContextMenuStrip.Show(v, 10, 100);
+            ToolStripItemCollection items = v.ContextMenuStrip.Items;
+            ToolStripMenuItem item = null;
+            foreach (string text in path)
+            {
+                item = items.OfType<ToolStripMenuItem>().FirstOrDefault(i => i.Text == text);
+                Assert.True(item != null, text + " not in " + string.Join(",", items.OfType<ToolStripItem>().Select(i => i.Text)));
+                items = item.DropDownItems;
+            }
+            v.ContextMenuStrip.Close();
+            item.PerformClick();
+            Application.DoEvents();
+        }
+
+        static void Drag(KLineView v, int x1, int y1, int x2, int y2)
+        {
+            KLineTests.Mouse(v, "MouseMove", MouseButtons.None, x1, y1);
+            KLineTests.Mouse(v, "MouseDown", MouseButtons.Left, x1, y1);
+            KLineTests.Mouse(v, "MouseMove", MouseButtons.Left, x2, y2);
+            KLineTests.Mouse(v, "MouseUp", MouseButtons.Left, x2, y2);
+        }
+
+        /// <summary>A click on a spot without marks, which leaves none selected, as before the menu of the chart.</summary>
+        static void Click(KLineView v, int x = 1120, int y = 268)
+        {
+            KLineTests.Mouse(v, "MouseMove", MouseButtons.None, x, y);
+            KLineTests.Mouse(v, "MouseDown", MouseButtons.Left, x, y);
+            KLineTests.Mouse(v, "MouseUp", MouseButtons.Left, x, y);
+        }
+
+        static void Draw(KLineView v, string tool, int x1, int y1, int x2, int y2)
+        {
+            Click(v);
+            Menu(v, "画线", tool);
+            Drag(v, x1, y1, x2, y2);
+        }
+
+        static TextBox Note(KLineView v)
+        {
+            return v.Controls.OfType<TextBox>().Single();
+        }
+
+        static void Type(KLineView v, string text, Keys key)
+        {
+            Note(v).Text = text;
+            FinancialInfoTests.Key(Note(v), key);
+        }
+
+        /// <summary>The marks saved in the user file under the container, or under one security and period of it.</summary>
+        static XmlElement[] Saved(string container, string under = "")
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(User);
+            return doc.SelectNodes("/DRAWOBJ/" + container + under + "//*[starts-with(name(), 'D')]").Cast<XmlElement>().ToArray();
+        }
+
+        static Bitmap Image(KLineView v)
+        {
+            return (Bitmap)TestHost.Image(v).Clone();
+        }
+
+        /// <summary>Pixels in r that are in the colour of the marks now and were not before.</summary>
+        static int Drawn(Bitmap before, Bitmap after, Rectangle r, Color? color = null)
+        {
+            int mark = (color ?? Mark).ToArgb();
+            int n = 0;
+            for (int y = r.Top; y < r.Bottom; y++)
+                for (int x = r.Left; x < r.Right; x++)
+                    if (after.GetPixel(x, y).ToArgb() == mark && before.GetPixel(x, y).ToArgb() != mark)
+                        n++;
+            return n;
+        }
+
+        static Rectangle Around(int x, int y)
+        {
+            return new Rectangle(x - 2, y - 2, 5, 5);
+        }
+
+        static object Diagram(KLineView v)
+        {
+            return typeof(KLineView).GetField("diagram", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(v);
+        }
+
+        [Fact]
+        public void EachToolOfTheMenuDrawsItsMarkOnThePricePaneAndSavesIt()
+        {
+            using (TestHost t = new TestHost())
+            {
+                KLineView v = Open(t, "SZ:000001");
+                Bitmap plain = Image(v);
+                Draw(v, "直线", 300, 150, 400, 170);
+                Assert.Equal(ActionStatus.None, v.ActionStatus);
+                Draw(v, "线段", 300, 200, 400, 240);
+                Draw(v, "平行线", 600, 200, 700, 180);
+                Draw(v, "黄金分割线", 800, 60, 800, 100);
+                Draw(v, "甘式线", 900, 230, 1000, 180);
+                Click(v);
+                Menu(v, "画线", "文字");
+                Drag(v, 100, 220, 100, 220);
+                Type(v, "ab", Keys.Enter);
+                Assert.Equal(ActionStatus.None, v.ActionStatus);
+
+                Bitmap marks = Image(v);
+                Assert.True(Drawn(plain, marks, Around(150, 120)) > 0);
+                Assert.True(Drawn(plain, marks, Around(350, 220)) > 0);
+                Assert.Equal(0, Drawn(plain, marks, Around(450, 260)));
+                Assert.True(Drawn(plain, marks, Around(650, 190)) > 0);
+                Assert.True(Drawn(plain, marks, Around(200, 125)) > 0);
+                Assert.True(Drawn(plain, marks, Around(950, 205)) > 0);
+                Assert.True(Drawn(plain, marks, new Rectangle(100, 220, 20, 20)) > 5);
+                foreach (string container in new[] { "LINEOBJ", "LINESEGMENTOBJ", "PLINEOBJ", "GOLDLINEOBJ", "GANLINEOBJ", "TEXTOBJ" })
+                    Assert.Single(Saved(container, "/T2/S000001/S1"));
+                Assert.Equal("ab", Saved("TEXTOBJ")[0].GetAttribute("ct"));
+            }
+        }
+
+        static TDrawCenter Center
+        {
+            get { return TDrawCenter.Instance; }
+        }
+
+        [Fact]
+        public void AMarkIsSelectedMovedResizedAndDeletedByKeyOrMenuAndDeleteAllClearsTheChart()
+        {
+            using (TestHost t = new TestHost())
+            {
+                KLineView v = Open(t, "SZ:000001");
+                Bitmap plain = Image(v);
+                Draw(v, "线段", 300, 200, 400, 240);
+                Assert.True(Drawn(plain, Image(v), Around(296, 196), Color.Red) > 0);
+                DrawLineData segment = Center.DrawLineSegmentObj.CurrStockLineData.Data.Single();
+
+                Drag(v, 350, 220, 400, 200);
+                Assert.Equal(new PointF(350, 180), segment.StartPoint);
+                Drag(v, 450, 224, 500, 150);
+                Assert.Equal(new PointF(500, 150), segment.EndPoint);
+                XmlElement d = Saved("LINESEGMENTOBJ").Single();
+                Assert.NotEqual(d.GetAttribute("sD"), d.GetAttribute("eD"));
+
+                FinancialInfoTests.Key(v, Keys.Delete);
+                Assert.Empty(Saved("LINESEGMENTOBJ"));
+                Assert.Equal(0, Drawn(plain, Image(v), Around(425, 165)));
+
+                Draw(v, "直线", 300, 150, 400, 170);
+                Drag(v, 350, 160, 350, 160);
+                Menu(v, "删除该对象");
+                Assert.Empty(Saved("LINEOBJ"));
+
+                Draw(v, "直线", 300, 150, 400, 170);
+                Draw(v, "甘式线", 900, 230, 1000, 180);
+                Click(v);
+                Menu(v, "周期", "周");
+                Draw(v, "直线", 300, 150, 400, 170);
+                Click(v);
+                Menu(v, "周期", "日");
+                Menu(v, "画线", "删除所有画线");
+                Assert.Empty(Saved("GANLINEOBJ"));
+                Assert.Empty(Saved("LINEOBJ", "/T2/S000001/S1"));
+                Assert.Single(Saved("LINEOBJ", "/T2/S000001/S2"));
+                Assert.Equal(0, Drawn(plain, Image(v), Around(150, 120)));
+            }
+        }
+
+        static void AssertAt(PointF p, int x, int y)
+        {
+            Assert.InRange(p.X, x - 5, x + 5);
+            Assert.InRange(p.Y, y - 1, y + 1);
+        }
+
+        [Fact]
+        public void AfterAStartTheMarksComeBackOnTheirSecurityAndPeriodOnly()
+        {
+            using (TestHost t = new TestHost())
+            {
+                KLineView v = Open(t, "SH:600000");
+                Draw(v, "线段", 300, 200, 400, 240);
+                Click(v);
+                Menu(v, "周期", "周");
+                Draw(v, "直线", 300, 150, 400, 170);
+            }
+            Restart();
+            using (TestHost t = new TestHost())
+            {
+                KLineView v = Open(t, "SH:600000");
+                AssertAt(Center.DrawLineSegmentObj.CurrStockLineData.Data.Single(d => d.Author == "").StartPoint, 300, 200);
+                Assert.DoesNotContain(Center.DrawLineObj.CurrStockLineData.Data, d => d.Author == "");
+                Menu(v, "周期", "周");
+                AssertAt(Center.DrawLineObj.CurrStockLineData.Data.Single().EndPoint, 400, 170);
+                Assert.Null(Center.DrawLineSegmentObj.CurrStockLineData);
+                FinancialInfoTests.Key(v, Keys.PageDown);
+                Assert.Null(Center.DrawLineObj.CurrStockLineData);
+            }
+        }
+
+        [Fact]
+        public void OnWeekBarsAMarkIsFiledUnderTheWeekBarsItIsDrawnOn()
+        {
+            using (TestHost t = new TestHost())
+            {
+                KLineView v = Open(t, "SH:600000");
+                Menu(v, "周期", "周");
+                Draw(v, "线段", 300, 150, 400, 170);
+                KLineData[] weeks = (KLineData[])Diagram(v).GetType().GetProperty("PeriodData").GetValue(Diagram(v), null);
+                XYStatus xy = KLineTests.Status(v);
+                XmlElement d = Saved("LINESEGMENTOBJ", "/T1/S600000/S2").Single();
+                Assert.Equal(weeks[XYUtility.GetIndex(300, xy.N, xy.Offset, KLineTests.Pane(v, 0))].TradeDate.ToString(), d.GetAttribute("sD"));
+                Assert.Equal(weeks[XYUtility.GetIndex(400, xy.N, xy.Offset, KLineTests.Pane(v, 0))].TradeDate.ToString(), d.GetAttribute("eD"));
+            }
+        }
+    }
+}
