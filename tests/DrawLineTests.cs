@@ -63,7 +63,6 @@ namespace Tests
         /// <summary>Opens the chart's menu and clicks the item at the path.</summary>
         static void Menu(KLineView v, params string[] path)
         {
-
             v.ContextMenuStrip.Show(v, 10, 100);
             ToolStripItemCollection items = v.ContextMenuStrip.Items;
             ToolStripMenuItem item = null;
@@ -142,9 +141,15 @@ namespace Tests
             return new Rectangle(x - 2, y - 2, 5, 5);
         }
 
-        static object Diagram(KLineView v)
+        static TDrawCenter Center
         {
-            return typeof(KLineView).GetField("diagram", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(v);
+            get { return TDrawCenter.Instance; }
+        }
+
+        static void AssertAt(PointF p, int x, int y)
+        {
+            Assert.InRange(p.X, x - 5, x + 5);
+            Assert.InRange(p.Y, y - 1, y + 1);
         }
 
         [Fact]
@@ -180,11 +185,6 @@ namespace Tests
             }
         }
 
-        static TDrawCenter Center
-        {
-            get { return TDrawCenter.Instance; }
-        }
-
         [Fact]
         public void AMarkIsSelectedMovedResizedAndDeletedByKeyOrMenuAndDeleteAllClearsTheChart()
         {
@@ -208,7 +208,7 @@ namespace Tests
                 Assert.Equal(0, Drawn(plain, Image(v), Around(425, 165)));
 
                 Draw(v, "直线", 300, 150, 400, 170);
-                Drag(v, 350, 160, 350, 160);
+                Click(v, 350, 160);
                 Menu(v, "删除该对象");
                 Assert.Empty(Saved("LINEOBJ"));
 
@@ -225,12 +225,6 @@ namespace Tests
                 Assert.Single(Saved("LINEOBJ", "/T2/S000001/S2"));
                 Assert.Equal(0, Drawn(plain, Image(v), Around(150, 120)));
             }
-        }
-
-        static void AssertAt(PointF p, int x, int y)
-        {
-            Assert.InRange(p.X, x - 5, x + 5);
-            Assert.InRange(p.Y, y - 1, y + 1);
         }
 
         [Fact]
@@ -266,11 +260,153 @@ namespace Tests
                 KLineView v = Open(t, "SH:600000");
                 Menu(v, "周期", "周");
                 Draw(v, "线段", 300, 150, 400, 170);
-                KLineData[] weeks = (KLineData[])Diagram(v).GetType().GetProperty("PeriodData").GetValue(Diagram(v), null);
+                object diagram = typeof(KLineView).GetField("diagram", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(v);
+                KLineData[] weeks = (KLineData[])diagram.GetType().GetProperty("PeriodData").GetValue(diagram, null);
                 XYStatus xy = KLineTests.Status(v);
                 XmlElement d = Saved("LINESEGMENTOBJ", "/T1/S600000/S2").Single();
                 Assert.Equal(weeks[XYUtility.GetIndex(300, xy.N, xy.Offset, KLineTests.Pane(v, 0))].TradeDate.ToString(), d.GetAttribute("sD"));
                 Assert.Equal(weeks[XYUtility.GetIndex(400, xy.N, xy.Offset, KLineTests.Pane(v, 0))].TradeDate.ToString(), d.GetAttribute("eD"));
+            }
+        }
+
+        [Fact]
+        public void AnalystLinesAreDownloadedAtTheStartAndShownButNeitherDeletedNorSaved()
+        {
+            using (TestHost t = new TestHost())
+            {
+                KLineView v = Open(t, "SH:600000");
+                DrawLineData line = Center.DrawLineObj.CurrStockLineData.Data.Single();
+                Assert.Equal("sys", line.Author);
+                Point mid = Point.Round(new PointF((line.StartPoint.X + line.EndPoint.X) / 2, (line.StartPoint.Y + line.EndPoint.Y) / 2));
+                DrawTextData note = Center.DrawTextObj.CurrStockLineData.Data.Single();
+                float x, y;
+                TDrawInfoObj.Instance.DoConvertNtoX(note.StartDate, note.StartTime, out x);
+                TDrawInfoObj.Instance.DoConvertPtoY(note.StartP, out y);
+                Center.IsShowSystemLine = false;
+                Bitmap hidden = Image(v);
+                Center.IsShowSystemLine = true;
+                Bitmap shown = Image(v);
+                Assert.True(Drawn(hidden, shown, Around(mid.X, mid.Y)) > 0);
+                Assert.True(Drawn(hidden, shown, new Rectangle((int)x, (int)y, 50, 20)) > 5);
+
+                Click(v, mid.X, mid.Y);
+                FinancialInfoTests.Key(v, Keys.Delete);
+                Click(v);
+                Menu(v, "画线", "删除所有画线");
+                Assert.True(Drawn(hidden, Image(v), Around(mid.X, mid.Y)) > 0);
+                Assert.Empty(Saved("LINEOBJ"));
+            }
+        }
+
+        [Fact]
+        public void AClickWithoutADragLeavesNoMarkAndARightClickKeepsTheTool()
+        {
+            using (TestHost t = new TestHost())
+            {
+                KLineView v = Open(t, "SZ:000001");
+                Draw(v, "直线", 300, 150, 300, 150);
+                Draw(v, "黄金分割线", 300, 150, 300, 150);
+                Assert.Empty(Saved("LINEOBJ"));
+                Assert.Empty(Saved("GOLDLINEOBJ"));
+
+                Menu(v, "画线", "直线");
+                KLineTests.Mouse(v, "MouseDown", MouseButtons.Right, 500, 100);
+                KLineTests.Mouse(v, "MouseUp", MouseButtons.Right, 500, 100);
+                Drag(v, 300, 150, 400, 170);
+                Assert.Single(Saved("LINEOBJ"));
+            }
+        }
+
+        [Fact]
+        public void DeleteRemovesTheSelectedMarkWhereverThePointerIsAndADeletedMarkIsNoLongerHit()
+        {
+            using (TestHost t = new TestHost())
+            {
+                KLineView v = Open(t, "SZ:000001");
+                Draw(v, "线段", 300, 200, 400, 240);
+                Draw(v, "线段", 600, 200, 700, 240);
+                Click(v, 350, 220);
+                KLineTests.Mouse(v, "MouseMove", MouseButtons.None, 650, 220);
+                FinancialInfoTests.Key(v, Keys.Delete);
+                Assert.Single(Saved("LINESEGMENTOBJ"));
+                Assert.Equal(600, Center.DrawLineSegmentObj.CurrStockLineData.Data.Single(d => (d.AccessType & OperateTag.otDel) == 0).StartPoint.X);
+                KLineTests.Mouse(v, "MouseMove", MouseButtons.None, 350, 220);
+                Assert.Equal(Cursors.Default, v.Cursor);
+            }
+        }
+
+        /// <summary>Pixels below the level at y where the chart differs from the plain chart with only the label written.</summary>
+        static int LabelDiff(Bitmap plain, Bitmap marks, string label, float y)
+        {
+            Bitmap b = (Bitmap)plain.Clone();
+            using (Graphics g = Graphics.FromImage(b))
+                g.DrawString(label, new Font("宋体", 8), new SolidBrush(Mark), 2, y);
+            int n = 0;
+            for (int row = (int)y + 2; row < y + 12; row++)
+                for (int x = 0; x < 40; x++)
+                    if (b.GetPixel(x, row) != marks.GetPixel(x, row))
+                        n++;
+            return n;
+        }
+
+        static float Y(float price)
+        {
+            float y;
+            TDrawInfoObj.Instance.DoConvertPtoY(price, out y);
+            return y;
+        }
+
+        [Fact]
+        public void AGoldenSectionIsLabelledFromItsStartAndKeepsItsProportionsWhenMovedOrResized()
+        {
+            using (TestHost t = new TestHost())
+            {
+                KLineView v = Open(t, "SZ:000001");
+                Bitmap plain = Image(v);
+                Draw(v, "黄金分割线", 800, 40, 800, 200);
+                Click(v);
+                DrawGoldLineData gold = Center.DrawGoldLineObj.CurrStockLineData.Data.Single();
+                Bitmap marks = Image(v);
+                Assert.Equal(138.9f, Y(gold.InP1), 1);
+                Assert.True(LabelDiff(plain, marks, "0.618", Y(gold.InP1)) < LabelDiff(plain, marks, "0.236", Y(gold.InP1)));
+                Assert.True(LabelDiff(plain, marks, "0.236", Y(gold.InP3)) < LabelDiff(plain, marks, "0.618", Y(gold.InP3)));
+
+                Click(v, 300, 201);
+                Drag(v, 300, 201, 300, 211);
+                Assert.Equal(new[] { 50f, 210f, 148.9f }, new[] { Y(gold.StartP), Y(gold.EndP), Y(gold.InP1) }.Select(f => (float)Math.Round(f, 1)));
+                Drag(v, 563, 52, 563, 90);
+                Assert.Equal(new[] { 90f, 210f, 164.2f }, new[] { Y(gold.StartP), Y(gold.EndP), Y(gold.InP1) }.Select(f => (float)Math.Round(f, 1)));
+            }
+        }
+
+        [Fact]
+        public void ANoteLeftEmptyIsDroppedAndAnEditedNoteIsSavedAgain()
+        {
+            using (TestHost t = new TestHost())
+            {
+                KLineView v = Open(t, "SZ:000001");
+                Click(v);
+                Menu(v, "画线", "文字");
+                Drag(v, 100, 220, 100, 220);
+                Click(v, 600, 60);
+                Assert.Empty(Center.DrawTextObj.CurrStockLineData.Data);
+                Assert.Equal(ActionStatus.None, v.ActionStatus);
+                Menu(v, "画线", "文字");
+                Drag(v, 300, 220, 300, 220);
+                Type(v, "ab", Keys.Enter);
+            }
+            Restart();
+            using (TestHost t = new TestHost())
+            {
+                KLineView v = Open(t, "SZ:000001");
+                Click(v, 305, 225);
+                KLineTests.Mouse(v, "MouseDoubleClick", MouseButtons.Left, 305, 225);
+                Type(v, "cd", Keys.Enter);
+                Assert.Equal("cd", Saved("TEXTOBJ").Single().GetAttribute("ct"));
+                Click(v, 305, 225);
+                KLineTests.Mouse(v, "MouseDoubleClick", MouseButtons.Left, 305, 225);
+                Type(v, "", Keys.Enter);
+                Assert.Empty(Saved("TEXTOBJ"));
             }
         }
     }

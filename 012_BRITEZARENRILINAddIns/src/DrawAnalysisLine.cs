@@ -164,6 +164,10 @@ namespace BRITEZA.RENRILIN.AddIns
 
             view.MouseUp += (sender, e) =>
             {
+                // Only the left button draws, as in MouseDown; a right click opens the menu.
+                if (e.Button != MouseButtons.Left)
+                    return;
+                IBaseDrawObject drawObj = drawCenter.GetDrawObj(drawCenter.DrawingMode);
                 // Text mode is left active after mouse up, so the text entry is not ended by the
                 // release that placed it.
                 if (drawCenter.DrawingMode != AnalysisLineMode.dmText)
@@ -179,6 +183,10 @@ namespace BRITEZA.RENRILIN.AddIns
                 if (SelectedAnalysisObj == 2)
                 {
                     kLineDiagram.Vernier = isVernier;
+                    // A stroke that leaves no mark selected (a click without a drag, a fan, parallel
+                    // lines) leaves the whole menu, not 删除该对象 alone.
+                    if (drawObj != null && drawObj.SelectedIndex < 0)
+                        SelectedAnalysisObj = 0;
                 }
             };
 

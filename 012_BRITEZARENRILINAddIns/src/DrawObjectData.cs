@@ -1047,10 +1047,10 @@ namespace BRITEZA.RENRILIN.AddIns
             if (count == 0)
                 return;
             T dataCol = CurrStockLineData;
-            // OnIndex of -1 means no item is under the pointer.
-            if (dataCol == null || OnIndex == -1)
+            // The selected item is deleted, wherever the pointer is now.
+            if (dataCol == null || SelectedIndex == -1)
                 return;
-            TT data = dataCol.Data[OnIndex];
+            TT data = dataCol.Data[SelectedIndex];
 
             if (data.Author == "sys")
                 return;

@@ -278,6 +278,9 @@ namespace BRITEZA.RENRILIN.AddIns
             for (int i = 0; i < MaxCount; ++i)
             {
                 DrawLineData dt = CurrStockLineData.Data[i];
+                // Rows tagged as deleted cannot be selected.
+                if (OOP.ContainsDelOperateTag(dt.AccessType))
+                    continue;
 
                 s = dt.StartPoint;
                 e = dt.EndPoint;
@@ -456,7 +459,12 @@ namespace BRITEZA.RENRILIN.AddIns
             System.Drawing.PointF pEnd = data.EndPoint;
 
             if ((pStart.X == pEnd.X) && (pStart.Y == pEnd.Y))
+            {
+                // A click without a drag is dropped; its element, saved at mouse down, goes too.
+                OOP.PushDelOperateTag(ref data.AccessType);
+                SaveData();
                 CurrStockLineData.Data.RemoveAt(rMax - 1);
+            }
             else
                 SelectedIndex = rMax - 1;
 
@@ -551,6 +559,9 @@ namespace BRITEZA.RENRILIN.AddIns
             for (int i = 0; i < MaxCount; ++i)
             {
                 DrawLineData dt = CurrStockLineData.Data[i];
+                // Rows tagged as deleted cannot be selected.
+                if (OOP.ContainsDelOperateTag(dt.AccessType))
+                    continue;
 
                 s = dt.StartPoint;
                 e = dt.EndPoint;
@@ -738,13 +749,13 @@ namespace BRITEZA.RENRILIN.AddIns
                 // MouseMove/Resize), so each label is drawn beside the level whose factor matches
                 // it.
                 Line(g, DrawInfoObj.Bounds.Left, inY3, DrawInfoObj.Bounds.Right, inY3);
-                TextOut(g, "0.618", font, 2, inY3);
+                TextOut(g, "0.236", font, 2, inY3);
 
                 Line(g, DrawInfoObj.Bounds.Left, inY2, DrawInfoObj.Bounds.Right, inY2);
                 TextOut(g, "0.381", font, 2, inY2);
 
                 Line(g, DrawInfoObj.Bounds.Left, inY1, DrawInfoObj.Bounds.Right, inY1);
-                TextOut(g, "0.236", font, 2, inY1);
+                TextOut(g, "0.618", font, 2, inY1);
 
                 Line(g, DrawInfoObj.Bounds.Left, sY, DrawInfoObj.Bounds.Right, sY);
 
@@ -825,8 +836,9 @@ namespace BRITEZA.RENRILIN.AddIns
         }
 
         /// <summary>
-        /// Exact equality on any level selects for moving. The handles at mid-width, within 5
-        /// pixels, select the start or end for resizing. The last match wins.
+        /// Any level within 3 pixels selects for moving (the levels lie between pixels, so exact
+        /// equality never hit). The handles at mid-width, within 5 pixels, select the start or end
+        /// for resizing. The last match wins.
         /// </summary>
         public override DrawResizeMode GetSelectedObject(int x, int y)
         {
@@ -854,6 +866,9 @@ namespace BRITEZA.RENRILIN.AddIns
             for (int i = 0; i < MaxCount; ++i)
             {
                 DrawGoldLineData dt = CurrStockLineData.Data[i];
+                // Rows tagged as deleted cannot be selected.
+                if (OOP.ContainsDelOperateTag(dt.AccessType))
+                    continue;
 
                 if (!DrawInfoObj.DoConvertPtoY(dt.StartP, out sY))
                     sY = 0;
@@ -879,15 +894,15 @@ namespace BRITEZA.RENRILIN.AddIns
                 if (!DrawInfoObj.DoConvertPtoY(dt.OutP4, out outY4))
                     outY4 = 0;
 
-                if ((y == sY) ||
-                    (y == eY) ||
-                    (y == inY1) ||
-                    (y == inY2) ||
-                    (y == inY3) ||
-                    (y == outY1) ||
-                    (y == outY2) ||
-                    (y == outY3) ||
-                    (y == outY4))
+                if ((System.Math.Abs(y - sY) < 3) ||
+                    (System.Math.Abs(y - eY) < 3) ||
+                    (System.Math.Abs(y - inY1) < 3) ||
+                    (System.Math.Abs(y - inY2) < 3) ||
+                    (System.Math.Abs(y - inY3) < 3) ||
+                    (System.Math.Abs(y - outY1) < 3) ||
+                    (System.Math.Abs(y - outY2) < 3) ||
+                    (System.Math.Abs(y - outY3) < 3) ||
+                    (System.Math.Abs(y - outY4) < 3))
                 {
                     OnIndex = i;
                     this.ResizeMode = DrawResizeMode.rmMove;
@@ -911,8 +926,8 @@ namespace BRITEZA.RENRILIN.AddIns
             return this.ResizeMode;
         }
         /// <summary>
-        /// Every level is set to the pixel dY itself rather than shifted by it, and the result is
-        /// marked modified.
+        /// Every level is shifted by the pixel dY (the levels span the width, so dX is not used),
+        /// and the result is marked modified.
         /// </summary>
         public override bool MoveByOffset(int n, int dX, int dY)
         {
@@ -951,15 +966,15 @@ namespace BRITEZA.RENRILIN.AddIns
             if (!DrawInfoObj.DoConvertPtoY(dt.OutP4, out outY4))
                 outY4 = 0;
 
-            sY = dY;
-            eY = dY;
-            inY1 = dY;
-            inY2 = dY;
-            inY3 = dY;
-            outY1 = dY;
-            outY2 = dY;
-            outY3 = dY;
-            outY4 = dY;
+            sY += dY;
+            eY += dY;
+            inY1 += dY;
+            inY2 += dY;
+            inY3 += dY;
+            outY1 += dY;
+            outY2 += dY;
+            outY3 += dY;
+            outY4 += dY;
 
             float fP;
             if (DrawInfoObj.DoConvertYtoP(sY, out fP))
@@ -1014,6 +1029,7 @@ namespace BRITEZA.RENRILIN.AddIns
                 if (ResizeMode == DrawResizeMode.rmStart)
                 {
                     dY = eY - y;
+                    sY = y;
                     float fJ;
                     if (DrawInfoObj.DoConvertYtoP(y, out fJ))
                         rData.StartP = fJ;
@@ -1026,8 +1042,8 @@ namespace BRITEZA.RENRILIN.AddIns
                         rData.EndP = fJ;
                 }
 
-                // Levels are measured from sY, read before this resize. For example, with sY=100
-                // and dY=50, InP1 is at 100+30.9=130.9 and OutP1 is at 100+80.9=180.9.
+                // Levels are measured from the start (the new one when it is dragged). For example,
+                // with sY=100 and dY=50, InP1 is at 100+30.9=130.9 and OutP1 is at 100+80.9=180.9.
                 float fP;
                 if (DrawInfoObj.DoConvertYtoP(dY * 0.618f + sY, out fP))
                     rData.InP1 = fP;
@@ -1143,7 +1159,12 @@ namespace BRITEZA.RENRILIN.AddIns
             // A release at the start price discards the drawing as a click. Otherwise it is
             // selected.
             if (CurrStockLineData.Data[rMax - 1].StartP == pY)
+            {
+                // A click without a drag is dropped; its element, saved at mouse down, goes too.
+                OOP.PushDelOperateTag(ref CurrStockLineData.Data[rMax - 1].AccessType);
+                SaveData();
                 CurrStockLineData.Data.RemoveAt(rMax - 1);
+            }
             else
                 SelectedIndex = rMax - 1;
 

@@ -494,7 +494,12 @@ namespace BRITEZA.RENRILIN.AddIns
                 P = 0;
             //清除无效数据
             if (CurrStockLineData.Data[count - 1].StartDate == date && CurrStockLineData.Data[count - 1].StartTime == time && CurrStockLineData.Data[count - 1].StartP == P)
+            {
+                // A click without a drag is dropped; its element, saved at mouse down, goes too.
+                OOP.PushDelOperateTag(ref CurrStockLineData.Data[count - 1].AccessType);
+                SaveData();
                 CurrStockLineData.Data.RemoveAt(count - 1);
+            }
             return true;
         }
         #endregion

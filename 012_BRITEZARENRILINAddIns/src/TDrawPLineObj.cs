@@ -202,6 +202,9 @@ namespace BRITEZA.RENRILIN.AddIns
             for (int i = 0; i < count; i++)
             {
                 DrawPLineData data = this.CurrStockLineData.Data[i];
+                // Rows tagged as deleted cannot be selected.
+                if (OOP.ContainsDelOperateTag(data.AccessType))
+                    continue;
                 //横坐标
                 if (!DrawInfoObj.DoConvertNtoX(data.StartDate, data.StartTime, out startX))
                     startX = 0;
@@ -507,7 +510,12 @@ namespace BRITEZA.RENRILIN.AddIns
                 P = 0;
             //清除无效数据
             if (CurrStockLineData.Data[count - 1].StartDate == date && CurrStockLineData.Data[count - 1].StartTime == time && CurrStockLineData.Data[count - 1].StartP == P)
+            {
+                // A click without a drag is dropped; its element, saved at mouse down, goes too.
+                OOP.PushDelOperateTag(ref CurrStockLineData.Data[count - 1].AccessType);
+                SaveData();
                 CurrStockLineData.Data.RemoveAt(count - 1);
+            }
             return true;
         }
         /// <summary>

@@ -111,12 +111,15 @@ namespace BRITEZA.RENRILIN.AddIns
                     // to the item that was selected before.
                     DrawTextData aData = CurrStockLineData.Data[oldIndex];
                     aData.Content = textBox.Text;
+                    // The edit is saved with the note.
+                    OOP.PushMdyOperateTag(ref aData.AccessType);
                     if (aData.Content.Length == 0)
                     {
-                        // RemoveAt uses SelectedIndex, which base.SetSelectedIndex has already set
-                        // to -1 by this point, not oldIndex; this line keeps that order as it
-                        // stands.
-                        CurrStockLineData.Data.RemoveAt(SelectedIndex);
+                        // The note removed is the one that was selected (oldIndex): SelectedIndex
+                        // is already -1 here. Its element goes too.
+                        OOP.PushDelOperateTag(ref aData.AccessType);
+                        SaveData();
+                        CurrStockLineData.Data.RemoveAt(oldIndex);
                         OnIndex = -1;
                         SelectedIndex = -1;
                     }
@@ -203,6 +206,9 @@ namespace BRITEZA.RENRILIN.AddIns
 
             for (int i = 0; i < n; i++)
             {
+                // Rows tagged as deleted cannot be selected.
+                if (OOP.ContainsDelOperateTag(CurrStockLineData.Data[i].AccessType))
+                    continue;
                 if(!DrawInfoObj.DoConvertNtoX(CurrStockLineData.Data[i].StartDate, CurrStockLineData.Data[i].StartTime, out startX))
                     startX = 0;
                 if(!DrawInfoObj.DoConvertPtoY(CurrStockLineData.Data[i].StartP, out startY))
@@ -301,8 +307,13 @@ namespace BRITEZA.RENRILIN.AddIns
                     textBox.Hide();
 
                     aData.Content = textBox.Text;
+                    // The edit is saved with the note.
+                    OOP.PushMdyOperateTag(ref aData.AccessType);
                     if (aData.Content.Length == 0)
                     {
+                        // An emptied note is dropped; its element goes too.
+                        OOP.PushDelOperateTag(ref aData.AccessType);
+                        SaveData();
                         CurrStockLineData.Data.RemoveAt(SelectedIndex);
                         OnIndex = -1;
                         SelectedIndex = -1;
