@@ -79,6 +79,14 @@ namespace BRITEZA.RENRILIN.Controls
 
         protected override void OnMouseDown(MouseEventArgs e)
         {
+            // A click gives the chart the keys even when its last active child is hidden (a note's
+            // editor): Mono would hand the focus to that child, .NET keeps it on the chart.
+            Control child = ActiveControl;
+            if (child != null && !child.Visible)
+            {
+                child.Parent = null;
+                child.Parent = this;
+            }
             Focus();
             base.OnMouseDown(e);
         }

@@ -380,7 +380,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ANoteLeftEmptyIsDroppedAndAnEditedNoteIsSavedAgain()
+        public void ANoteLeftEmptyIsDroppedAnEditedNoteIsSavedAgainAndTheChartTakesTheKeysBack()
         {
             using (TestHost t = new TestHost())
             {
@@ -394,6 +394,9 @@ namespace Tests
                 Menu(v, "画线", "文字");
                 Drag(v, 300, 220, 300, 220);
                 Type(v, "ab", Keys.Enter);
+                // The keys (Delete) reach the chart again after a click, not the hidden editor.
+                Click(v);
+                Assert.True(v.Focused);
             }
             Restart();
             using (TestHost t = new TestHost())
