@@ -27,7 +27,7 @@ namespace BRITEZA.RENRILIN.MVC.AddIn
         public readonly Dictionary<Type, object> Services = new Dictionary<Type, object>();
         /// <summary>The open documents, each with the string it was opened with.</summary>
         public readonly List<KeyValuePair<string, Control>> Documents = new List<KeyValuePair<string, Control>>();
-        public readonly TableLayoutPanel DocumentArea = new TableLayoutPanel { Dock = DockStyle.Fill, RowCount = 1 };
+        public readonly TableLayoutPanel DocumentArea = new TableLayoutPanel { Dock = DockStyle.Fill, RowCount = 1, RowStyles = { new RowStyle(SizeType.Percent, 100) } };
         readonly Type[] types;
 
         public AddInHost(params Assembly[] addIns)

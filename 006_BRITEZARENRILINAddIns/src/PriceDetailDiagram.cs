@@ -1,4 +1,5 @@
 using BRITEZA.RENRILIN.Entity;
+using System;
 using System.Drawing;
 
 namespace BRITEZA.RENRILIN.AddIns
@@ -24,6 +25,45 @@ namespace BRITEZA.RENRILIN.AddIns
             set { data = value; }
         }
 
+        /// <summary>
+        /// 行数. PriceView sets it with Data and scrolls: Draw then leaves a 5 px margin and a header row and
+        /// draws rows StartIndex..EndIndex, CurrentIndex marked. While it is 0 (PriceDetailView never sets
+        /// it) Draw shows the last rows that fit, from the top. After IsFirstLoad the rows show from the first,
+        /// marked, until the first Draw of them.
+        /// </summary>
+        public int Count
+        {
+            get { return rowCount; }
+            set
+            {
+                rowCount = value;
+                if (IsFirstLoad)
+                    startIndex = currentIndex = 0;
+            }
+        }
+
+        /// <summary>Rows that fit; Draw works it out from the bounds.</summary>
+        public int MaxRowNum
+        {
+            get { return maxRowNum; }
+        }
+
+        public int StartIndex
+        {
+            get { return startIndex; }
+            set { startIndex = value; }
+        }
+
+        public int EndIndex
+        {
+            get { return Math.Min(startIndex + maxRowNum, rowCount) - 1; }
+        }
+
+        public int CurrentIndex
+        {
+            get { return currentIndex; }
+            set { currentIndex = value; }
+        }
 
         /// <param name="bounds">绘图区域大小</param>
         /// <param name="sd">股票数据</param>
@@ -43,8 +83,7 @@ namespace BRITEZA.RENRILIN.AddIns
             {
                 this.bounds.Width = 400f;
             }
-
-            
+            maxRowNum = (int)((this.bounds.Height - 5 - style.RowHeight) / style.RowHeight);
         }
 
         /// <summary>
@@ -121,9 +160,22 @@ namespace BRITEZA.RENRILIN.AddIns
                 {
                     index = data.Length - count;
                 }
-
-                while (index < data.Length)
+                int end = data.Length - 1;
+                if (rowCount > 0)
                 {
+                    price.Y = volume.Y = volumeInOut.Y = bounds.Y + 5;
+                    style.DrawString("价格", style.TitleColor, price, g);
+                    style.DrawString("成交量", style.TitleColor, volume, g);
+                    style.DrawString("内盘", style.TitleColor, volumeInOut, g);
+                    style.DrawString("外盘", style.TitleColor, price, StringAlignment.Far, g);
+                    price.Y = volume.Y = volumeInOut.Y = bounds.Y + 5 + stride;
+                    index = FirstRow();
+                    end = EndIndex;
+                }
+
+                while (index <= end)
+                {
+                    MarkRow(g, index, price.Y);
                     this.style.DrawString(string.Format("{0:F" + dec + "}", 
                         data[index].Price), style.TagColor, price, g);
 
@@ -181,9 +233,20 @@ namespace BRITEZA.RENRILIN.AddIns
 
                 // Count is already capped at data.Length, so this index is never negative.
                 int index = data.Length - count;
-
-                while (index < data.Length)
+                int end = data.Length - 1;
+                if (rowCount > 0)
                 {
+                    style.DrawString("价格", style.TitleColor, Price, g);
+                    style.DrawString("成交量", style.TitleColor, Volumn, StringAlignment.Far, g);
+                    style.DrawString("内外盘", style.TitleColor, new RectangleF(InnerOuterVolume.X, InnerOuterVolume.Y, 80, stride), StringAlignment.Center, g);
+                    Price.Y = Volumn.Y = InnerOuterVolume.Y = bounds.Y + 5 + stride;
+                    index = FirstRow();
+                    end = EndIndex;
+                }
+
+                while (index <= end)
+                {
+                    MarkRow(g, index, Price.Y);
                     // Price is coloured by its sign relative to the previous close.
                     this.style.DrawString(string.Format("{0:F" + dec + "}",
                         data[index].Price), 
@@ -226,6 +289,29 @@ namespace BRITEZA.RENRILIN.AddIns
             }
         }
 
+        /// <summary>
+        /// PriceView's first row: StartIndex, kept within the last screen so that it stays full.
+        /// </summary>
+        private int FirstRow()
+        {
+            if (IsFirstLoad)
+            {
+                startIndex = currentIndex = 0;
+                IsFirstLoad = false;
+            }
+            startIndex = Math.Max(0, Math.Min(startIndex, rowCount - maxRowNum));
+            return startIndex;
+        }
+
+        /// <summary>
+        /// PriceView's row CurrentIndex on HotColor.
+        /// </summary>
+        private void MarkRow(Graphics g, int index, float y)
+        {
+            if (rowCount > 0 && index == currentIndex)
+                style.FillRectangle(new RectangleF(bounds.X + 1, y, bounds.Width - 2, style.RowHeight), style.HotColor, g);
+        }
+
         private StockData sd = null;
         private Style style = null;
         private RectangleF bounds = RectangleF.Empty;
@@ -236,5 +322,10 @@ namespace BRITEZA.RENRILIN.AddIns
         private int dec = 2;
 
         private ExchangeType exchange = ExchangeType.SHSE;
+        private int rowCount, maxRowNum, startIndex, currentIndex;
+        /// <summary>
+        /// Set on a change of code: the next rows show from the first (see Count).
+        /// </summary>
+        public bool IsFirstLoad = true;
     }
 }

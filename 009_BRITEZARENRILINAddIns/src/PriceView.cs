@@ -127,9 +127,12 @@ namespace BRITEZA.RENRILIN.AddIns
                 this.stockCode = e.Data;
                 diagram.Exchange = this.stockCode.Exchange;
 
-                // Old rows are dropped and IsFirstLoad is set before the new request goes out.
+                // Old rows are dropped, with their scroll bar, and IsFirstLoad is set before the new
+                // request goes out.
                 diagram.Data = null;
                 diagram.IsFirstLoad=true;
+                diagram.Count = 0;
+                OnDataChanged();
                 Request();
             }
         }
@@ -158,6 +161,8 @@ namespace BRITEZA.RENRILIN.AddIns
                     diagram.Exchange = this.stockCode.Exchange;
                     diagram.Data = null;
                     diagram.IsFirstLoad = true;
+                    diagram.Count = 0;
+                    OnDataChanged();
                     Request();
                     // Only a local change is broadcast to linked views.
                     if (this.StockChanged != null)
@@ -185,7 +190,7 @@ namespace BRITEZA.RENRILIN.AddIns
             if (this.Width != 0 && this.Height != 0)
             {
                 // Pins the 17-pixel scroll bar to the right edge.
-                vScrollBarPrice.Location = new Point(this.Right - 17, 0);
+                vScrollBarPrice.Location = new Point(this.ClientSize.Width - 17, 0);
                 //设置滚动条
                 if (diagram != null && vScrollBarPrice != null)
                 {
@@ -565,6 +570,7 @@ namespace BRITEZA.RENRILIN.AddIns
                         {
                             diagram.StartIndex = 0;
                         }
+                        vScrollBarPrice.Value = diagram.StartIndex;
                         diagram.CurrentIndex = diagram.StartIndex;
                         this.Draw();
                     }
@@ -579,10 +585,11 @@ namespace BRITEZA.RENRILIN.AddIns
                         {
                             diagram.StartIndex = diagram.Count - diagram.MaxRowNum;
                         }
+                        vScrollBarPrice.Value = diagram.StartIndex;
                     }
                     // Cursor always goes to the last visible row. Count 50, MaxRowNum 20,
                     // StartIndex 10 gives 29; StartIndex 30 gives 49. An empty list gives -1.
-                    diagram.CurrentIndex = (diagram.StartIndex + diagram.MaxRowNum) >= diagram.Count - 1 ? diagram.Count - 1 : diagram.StartIndex + diagram.MaxRowNum - 1;
+                    diagram.CurrentIndex = (diagram.StartIndex + diagram.MaxRowNum) >= diagram.Count ? diagram.Count - 1 : diagram.StartIndex + diagram.MaxRowNum - 1;
                     this.Draw();
                     break;
                 case Keys.Left:
