@@ -33,6 +33,7 @@ namespace BRITEZA.RENRILIN.Client.Common
                         sd.Set(new QuoteInfo { ListDate = int.Parse(r[12]) });
                         sd.Set(new QuoteSnapShot { LastPx = last });
                         sd.Set(Get(code.Exchange));
+                        sd.Set(Bonus(code));
                         stocks[code] = sd;
                         stockCodeList.Add(code);
                     }

@@ -313,5 +313,12 @@ namespace ToolCenter.Common
     public static class IndexUpdateUtility
     {
         public static event EventHandler<IndexUpdateEventArgs> IndexUpdate;
+
+        /// <summary>Raises IndexUpdate: the tool that edited a formula calls it.</summary>
+        public static void Update(IndexUpdateEventArgs e)
+        {
+            if (IndexUpdate != null)
+                IndexUpdate(null, e);
+        }
     }
 }

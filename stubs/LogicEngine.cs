@@ -7,6 +7,7 @@ using BRITEZA.CoreManagement;
 using BRITEZA.IndexCenterCore.Common;
 using BRITEZA.IRealTimeDataMgr;
 using BRITEZA.RENRILIN.Entity;
+using ToolCenter.Common;
 
 namespace BRITEZA.RENRILIN.Client.Common
 {
@@ -27,7 +28,7 @@ namespace BRITEZA.RENRILIN.Client.Common
         {
             public static IndexInfo GetIndexInfo(string name)
             {
-                switch (name)
+                switch (Formula(GroupType.KLine, name))
                 {
                     case "MA":
                         return Info(name, "均线：收盘价的N日简单平均", true, "N1", 1, 250, 5, "N2", 1, 250, 10, "N3", 1, 250, 20, "N4", 1, 250, 60);
@@ -74,7 +75,7 @@ namespace BRITEZA.RENRILIN.Client.Common
             int[] p = (parms != null && parms.Count == info.ParasList.Count ? parms : info.ParasList.ConvertAll(d => d.DefaultValue)).Select(f => (int)f).ToArray();
             float[] close = kd.Select(k => k.LastPx).ToArray();
             IndexResultSet r = new IndexResultSet();
-            switch (name)
+            switch (Formula(GroupType.KLine, name))
             {
                 case "MA":
                     KLINEElement k = new KLINEElement();
@@ -148,7 +149,7 @@ namespace BRITEZA.RENRILIN.Client.Common
         public static StrategyResult GetStrategyResult(string name, BRITEZA.IRealTimeDataMgr.IRealTimeDataMgr mgr)
         {
             HistoryKData data = mgr.GetCurrentQuoteData();
-            if (name != "均线金叉" || data == null || data.Data == null)
+            if (Formula(GroupType.Strategy, name) != "均线金叉" || data == null || data.Data == null)
                 return null;
             KLineData[] kd = data.Data;
             float[] close = kd.Select(k => k.LastPx).ToArray();

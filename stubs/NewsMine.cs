@@ -62,6 +62,19 @@ namespace BRITEZA.RENRILIN.Client.Common
     {
         public static bool KGongGaoOpen = true, KXinWenOpen = true, KDianPingOpen = true;
         public static event EventHandler SwitchClicked;
+
+        /// <summary>Shows (open) or hides a kind of items, as the reading window's switches do.</summary>
+        public static void Switch(ClassicNewsMineType type, bool open)
+        {
+            if (type == ClassicNewsMineType.GongGao)
+                KGongGaoOpen = open;
+            else if (type == ClassicNewsMineType.XinWen)
+                KXinWenOpen = open;
+            else
+                KDianPingOpen = open;
+            if (SwitchClicked != null)
+                SwitchClicked(null, EventArgs.Empty);
+        }
     }
 
     /// <summary>The items of a security, the one of guid chosen.</summary>
@@ -80,6 +93,18 @@ namespace BRITEZA.RENRILIN.Client.Common
                     box.SelectedIndex = i;
             }
             Controls.Add(box);
+            // The switches of the kinds of items that the charts mark.
+            FlowLayoutPanel switches = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 28 };
+            string[] kinds = { "公告", "新闻", "研报" };
+            bool[] open = { ClassicNewsMineManage.KGongGaoOpen, ClassicNewsMineManage.KXinWenOpen, ClassicNewsMineManage.KDianPingOpen };
+            for (int i = 0; i < kinds.Length; i++)
+            {
+                ClassicNewsMineType type = (ClassicNewsMineType)i;
+                CheckBox check = new CheckBox { Text = kinds[i], Checked = open[i], AutoSize = true };
+                check.CheckedChanged += delegate { ClassicNewsMineManage.Switch(type, check.Checked); };
+                switches.Controls.Add(check);
+            }
+            Controls.Add(switches);
         }
     }
 }

@@ -22,7 +22,7 @@ namespace ToolCenter.IdxManageCenter
         public IdxToolCenterForm()
         {
             Text = "指数工具箱";
-            Controls.Add(new Label { Text = Text, Dock = DockStyle.Fill });
+            Controls.Add(new FormulaRenamePanel { Dock = DockStyle.Fill });
         }
     }
 }
