@@ -166,12 +166,16 @@ namespace BRITEZA.RENRILIN.AddIns
                     {
                         scale = 0;
                     }
-                    for (int i = scale; i < stockBonus.Items.Count; i++)
+                    // The latest item is undone first, so a bar after several ex-dates is taken
+                    // back through each of them in turn, newest to oldest; the search for each
+                    // item's first bar starts again from the first bar.
+                    for (int i = stockBonus.Items.Count - 1; i >= scale; i--)
                     {
                         float totalRatio = stockBonus.Items[i].ConvertRatio / 10.0F + stockBonus.Items[i].HandselRatio / 10.0F;
                         float petitionPrice = stockBonus.Items[i].MixPrice * stockBonus.Items[i].MixRatio / 10.0F;
                         float petitionRatio = 1 + stockBonus.Items[i].MixRatio / 10.0F;
                         float totalRatioAdded = 1 + totalRatio;
+                        index = -1;
                         for (int j = index + 1; j < data.Count; j++)
                         {
                             if (j > 0)
@@ -203,7 +207,7 @@ namespace BRITEZA.RENRILIN.AddIns
                                 }
                             }
                         }
-                        if (index != 0)
+                        if (index > 0)
                         {
                             // Unlike the 除权 path, this path adjusts the ex-date bar and every
                             // later bar, leaving earlier bars at their recorded prices.

@@ -176,9 +176,10 @@ namespace BRITEZA.RENRILIN.AddIns
             {
 
                 StockInfo si = this.sd.Get<StockInfo>();
-                if (si.InstrumentType == InstrumentType.IND_T ||
+                // Indexes have no ex-rights items; every other security gets its markers.
+                if (!(si.InstrumentType == InstrumentType.IND_T ||
                     si.InstrumentType == InstrumentType.IND_U || si.InstrumentType == InstrumentType.FundIndex
-                    || si.InstrumentType == InstrumentType.FundIndex_D)
+                    || si.InstrumentType == InstrumentType.FundIndex_D))
                 {
                     StockBonus sb = this.sd.Get<StockBonus>();
                     // HGT codes look up the SH market info.
