@@ -51,17 +51,23 @@ namespace BRITEZA.RENRILIN.AddIns
                     }
                 };
             //time event
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-            // This timer is never started here, so timer_Tick runs only if Start is called on it.
+            timer = new System.Windows.Forms.Timer();
+            // Started with the first request in Init, once there is a stock to reload.
             timer.Interval = 300000;//five minutes
             timer.Tick += new EventHandler(timer_Tick);
             //callback function when switch setup changed
             ClassicNewsMineManage.SwitchClicked += (sender, e) =>
             {
-                // Switching an item type on or off reloads the lists for the current stock.
-                RequestClassicNewsMines(sd);//Request data
+                // Switching an item type on or off reloads the lists for the current stock; a
+                // chart not drawn yet has no stock and asks for its lists at its first Init.
+                if (sd != null)
+                {
+                    RequestClassicNewsMines(sd);//Request data
+                }
             };
         }
+
+        System.Windows.Forms.Timer timer;
 
         void timer_Tick(object sender, EventArgs e)
         {
@@ -87,6 +93,7 @@ namespace BRITEZA.RENRILIN.AddIns
             if (this.sd == null)
             {
                 RequestClassicNewsMines(sd);
+                timer.Start();
             }
             this.sd = sd;
             // Marks are rebuilt from the new bars, so flags for a previous bar set are never
