@@ -119,7 +119,10 @@ namespace BRITEZA.RENRILIN.AddIns
         }
         private void PriceDifference_Paint(object sender, PaintEventArgs e)
         {
-
+            if (cacheImage != null)
+            {
+                e.Graphics.DrawImage(cacheImage, Point.Empty);
+            }
         }
 
 
@@ -175,7 +178,7 @@ namespace BRITEZA.RENRILIN.AddIns
             }
 
             // Every stock is compared with this one fixed index code.
-            StockCode indexcode = new StockCode(ExchangeType.ShangHaiStock, "399300");
+            StockCode indexcode = new StockCode(ExchangeType.SZ, "399300");
 
             KLineData[] indexdata = StockDA.Load<KLineData>(indexcode);
             if (indexdata == null || indexdata.Length == 0)

@@ -35,7 +35,7 @@ namespace BRITEZA.RENRILIN.AddIns
         }
 
         /// <summary>
-        /// 启用时显示在图形主区域的底部
+        /// 启用时显示在图形主区域的底部，显示出来或尺寸改变后按代码重画
         /// </summary>
         public bool IsActivated
         {
@@ -44,7 +44,13 @@ namespace BRITEZA.RENRILIN.AddIns
                 if (value)
                 {
                     RectangleF b = diagram.Bounds;
-                    priceDifference.Bounds = Rectangle.Ceiling(new RectangleF(b.X, b.Bottom - DiagramHeight, b.Width + 60, DiagramHeight));
+                    Rectangle bounds = Rectangle.Ceiling(new RectangleF(b.X, b.Bottom - DiagramHeight, b.Width + 60, DiagramHeight));
+                    if (priceDifference.Visible && priceDifference.Bounds == bounds)
+                        return;
+                    priceDifference.Bounds = bounds;
+                    priceDifference.Visible = true;
+                    priceDifference.StockCode = diagram.StockCode;
+                    return;
                 }
                 priceDifference.Visible = value;
             }
