@@ -16,7 +16,7 @@ namespace BRITEZA.RENRILIN.AddIns
     /// K线图：KLineDiagram绘制图形，DrawAnalysisLine在图层上绘制画线
     /// </summary>
     [AddInPart("K线图", "行情", "JRJC", "1.0", "K线图\n按日、周、月、年及分钟周期显示K线、主图指标和附图指标。", "K线图")]
-    public class KLineView : TierChart
+    public partial class KLineView : TierChart
     {
         #region 成员变量
 
@@ -317,6 +317,7 @@ namespace BRITEZA.RENRILIN.AddIns
                 diagram.OnlyKLine = !diagram.OnlyKLine;
                 Draw();
             }) { Checked = diagram.OnlyKLine });
+            AppendStrategyAndAddonsMenu(menu);
             diagram.AppendContextMenuStrip(menu);
             drawLines.AppendContextMenuStrip(menu);
         }

@@ -95,27 +95,7 @@ namespace BRITEZA.RENRILIN.AddIns
             if (dragging)
                 return;
 
-            float high = float.MinValue, low = float.MaxValue, qty = 0, value = 0;
-            for (int i = first; i <= last; i++)
-            {
-                high = Math.Max(high, kd[i].HighPx);
-                low = Math.Min(low, kd[i].LowPx);
-                qty += kd[i].TradeQty;
-                value += kd[i].TradeValue;
-            }
-            // 区间前一周期的收盘价为基准，区间从第一根开始时用第一根的开盘价
-            float pre = first > 0 ? kd[first - 1].LastPx : kd[first].OpenPx;
-            float change = kd[last].LastPx - pre;
-            string[] rows =
-            {
-                string.Format("{0:0000-00-00}～{1:0000-00-00}({2})", kd[first].TradeDate, kd[last].TradeDate, last - first + 1),
-                string.Format("开盘 {0:F2}  收盘 {1:F2}", kd[first].OpenPx, kd[last].LastPx),
-                string.Format("最高 {0:F2}  最低 {1:F2}", high, low),
-                string.Format("涨跌 {0:F2}  涨幅 {1:F2}%", change, pre > 0 ? change / pre * 100 : 0),
-                string.Format("振幅 {0:F2}%", pre > 0 ? (high - low) / pre * 100 : 0),
-                string.Format("成交量 {0:F0}", qty),
-                string.Format("成交额 {0:F2}万", value / 10000),
-            };
+            string[] rows = Statistics(kd, first, last);
             Rectangle box = new Rectangle((int)x2 + 4, (int)b.Y + style.RowHeight * 2, 200, style.RowHeight * rows.Length);
             if (box.Right > b.Right)
                 box.X = Math.Max((int)b.X, (int)x1 - 204);
@@ -128,6 +108,34 @@ namespace BRITEZA.RENRILIN.AddIns
                 style.DrawString(text, style.TitleColor, row, g);
                 row.Y += style.RowHeight;
             }
+        }
+
+        /// <summary>
+        /// 区间first～last的统计行：起止日期和根数、开盘收盘、最高最低、涨跌涨幅、振幅、成交量、成交额
+        /// </summary>
+        private static string[] Statistics(KLineData[] kd, int first, int last)
+        {
+            float high = float.MinValue, low = float.MaxValue, qty = 0, value = 0;
+            for (int i = first; i <= last; i++)
+            {
+                high = Math.Max(high, kd[i].HighPx);
+                low = Math.Min(low, kd[i].LowPx);
+                qty += kd[i].TradeQty;
+                value += kd[i].TradeValue;
+            }
+            // 区间前一周期的收盘价为基准，区间从第一根开始时用第一根的开盘价
+            float pre = first > 0 ? kd[first - 1].LastPx : kd[first].OpenPx;
+            float change = kd[last].LastPx - pre;
+            return new string[]
+            {
+                string.Format("{0:0000-00-00}～{1:0000-00-00}({2})", kd[first].TradeDate, kd[last].TradeDate, last - first + 1),
+                string.Format("开盘 {0:F2}  收盘 {1:F2}", kd[first].OpenPx, kd[last].LastPx),
+                string.Format("最高 {0:F2}  最低 {1:F2}", high, low),
+                string.Format("涨跌 {0:F2}  涨幅 {1:F2}%", change, pre > 0 ? change / pre * 100 : 0),
+                string.Format("振幅 {0:F2}%", pre > 0 ? (high - low) / pre * 100 : 0),
+                string.Format("成交量 {0:F0}", qty),
+                string.Format("成交额 {0:F2}万", value / 10000),
+            };
         }
 
         public void AppendContextMenuStrip(ContextMenuStrip menu)
