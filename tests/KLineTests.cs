@@ -28,7 +28,7 @@ namespace Tests
         }
 
         /// <summary>Opens the chart's menu and clicks the item at the path.</summary>
-        static void Menu(KLineView v, params string[] path)
+        internal static void Menu(KLineView v, params string[] path)
         {
             v.ContextMenuStrip.Show(v, 10, 100);
             ToolStripItemCollection items = v.ContextMenuStrip.Items;
@@ -60,7 +60,7 @@ namespace Tests
             return n;
         }
 
-        static Bitmap Image(Control v)
+        internal static Bitmap Image(Control v)
         {
             return (Bitmap)TestHost.Image(v).Clone();
         }
@@ -200,7 +200,7 @@ namespace Tests
             }
         }
 
-        static KLinePortion Portion(KLineView v, int i)
+        internal static KLinePortion Portion(KLineView v, int i)
         {
             object diagram = typeof(KLineView).GetField("diagram", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(v);
             return ((KLinePortionCollection)diagram.GetType().GetProperty("Portions").GetValue(diagram, null))[i];
