@@ -286,6 +286,10 @@ namespace Tests
                 Assert.Equal(0, Like(bmp, new Rectangle(up - 1, centre - full - 3, 3, 1), S.DownColor));
                 Assert.True(Like(bmp, new Rectangle(down - 1, centre + full - 2, 3, 1), S.UpColor) > 0);
 
+                // The pane takes no focus from the chart, whose keys zoom both.
+                v.Focus();
+                Application.DoEvents();
+                Assert.True(v.Focused);
                 FinancialInfoTests.Key(v, Keys.Up);
                 Assert.Equal(KLineTests.Status(v).N, xy.N);
                 Assert.Equal(80, xy.N);

@@ -100,6 +100,8 @@ namespace BRITEZA.RENRILIN.AddIns
         public PriceDifference(KLineView chart)
         {
             InitializeComponent();
+            // Not selectable, so the chart under it keeps the focus and its keys.
+            SetStyle(ControlStyles.Selectable, false);
             this.BackColor = Color.Black;
             MainKlineChart = chart;
 
