@@ -45,14 +45,17 @@ namespace BRITEZA.RENRILIN.AddIns
                 {
                     RectangleF b = diagram.Bounds;
                     Rectangle bounds = Rectangle.Ceiling(new RectangleF(b.X, b.Bottom - DiagramHeight, b.Width + 60, DiagramHeight));
-                    if (priceDifference.Visible && priceDifference.Bounds == bounds)
-                        return;
-                    priceDifference.Bounds = bounds;
-                    priceDifference.Visible = true;
-                    priceDifference.StockCode = diagram.StockCode;
-                    return;
+                    if (!priceDifference.Visible || priceDifference.Bounds != bounds)
+                    {
+                        priceDifference.Bounds = bounds;
+                        priceDifference.Visible = true;
+                        priceDifference.StockCode = diagram.StockCode;
+                    }
                 }
-                priceDifference.Visible = value;
+                else
+                {
+                    priceDifference.Visible = false;
+                }
             }
         }
 
