@@ -100,6 +100,8 @@ namespace BRITEZA.RENRILIN.AddIns
         public PriceDifference(KLineView chart)
         {
             InitializeComponent();
+            // Not selectable, so the chart under it keeps the focus and its keys.
+            SetStyle(ControlStyles.Selectable, false);
             this.BackColor = Color.Black;
             MainKlineChart = chart;
 
@@ -119,7 +121,10 @@ namespace BRITEZA.RENRILIN.AddIns
         }
         private void PriceDifference_Paint(object sender, PaintEventArgs e)
         {
-
+            if (cacheImage != null)
+            {
+                e.Graphics.DrawImage(cacheImage, Point.Empty);
+            }
         }
 
 
@@ -175,7 +180,7 @@ namespace BRITEZA.RENRILIN.AddIns
             }
 
             // Every stock is compared with this one fixed index code.
-            StockCode indexcode = new StockCode(ExchangeType.ShangHaiStock, "399300");
+            StockCode indexcode = new StockCode(ExchangeType.SZ, "399300");
 
             KLineData[] indexdata = StockDA.Load<KLineData>(indexcode);
             if (indexdata == null || indexdata.Length == 0)
