@@ -85,9 +85,6 @@ namespace Tests
 
         public void Dispose()
         {
-            // The windows it owns (a chart's floating window) go with it.
-            foreach (Form owned in Window.OwnedForms)
-                owned.Dispose();
             Window.Dispose();
             Application.DoEvents();
         }
