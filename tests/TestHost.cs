@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using BRITEZA.RENRILIN.AddIns;
@@ -83,9 +84,12 @@ namespace Tests
             return bands;
         }
 
+        /// <summary>Closes the window and every form its views left open (floating windows, readers).</summary>
         public void Dispose()
         {
             Window.Dispose();
+            foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+                f.Dispose();
             Application.DoEvents();
         }
     }
