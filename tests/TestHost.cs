@@ -20,6 +20,9 @@ namespace Tests
         public TestHost()
         {
             Window = Host.CreateWindow();
+            // Away from the screen, so the pointer of the X server never moves a chart's cursor.
+            Window.StartPosition = FormStartPosition.Manual;
+            Window.Location = new Point(-3000, -3000);
             Window.Show();
             Application.DoEvents();
         }
