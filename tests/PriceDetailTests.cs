@@ -37,19 +37,8 @@ namespace Tests
         /// <summary>The lines drawn (bands of pixel rows less than 6 apart) between x and x + width, inside the frame.</summary>
         internal static int Lines(Bitmap bmp, int x, int width)
         {
-            int bands = 0, last = -100, back = new Style().BackColor.ToArgb();
-            for (int y = 1; y < bmp.Height - 1; y++)
-            {
-                bool found = false;
-                for (int i = x; i < x + width && i < bmp.Width - 1 && !found; i++)
-                    found = bmp.GetPixel(i, y).ToArgb() != back;
-                if (!found)
-                    continue;
-                if (y - last >= 6)
-                    bands++;
-                last = y;
-            }
-            return bands;
+            int back = new Style().BackColor.ToArgb();
+            return TestHost.CountBands(bmp, new Rectangle(x, 1, Math.Min(width, bmp.Width - 1 - x), bmp.Height - 2), c => c.ToArgb() != back);
         }
 
         internal static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }

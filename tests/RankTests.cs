@@ -54,21 +54,9 @@ namespace Tests
         /// <summary>The rows drawn in list k: lines of code text (VolumeColor) in the first quarter of its cell.</summary>
         static int Rows(RankPanel view, int k)
         {
-            Bitmap bmp = TestHost.Image(view);
             RectangleF c = Cell(view, k);
-            int bands = 0, last = -100, colour = new Style().VolumeColor.ToArgb();
-            for (int y = (int)c.Y + 1; y < c.Bottom - 1; y++)
-            {
-                bool found = false;
-                for (int x = (int)c.X + 2; x < c.X + c.Width / 4 - 2 && !found; x++)
-                    found = bmp.GetPixel(x, y).ToArgb() == colour;
-                if (!found)
-                    continue;
-                if (y - last >= 6)
-                    bands++;
-                last = y;
-            }
-            return bands;
+            int colour = new Style().VolumeColor.ToArgb();
+            return TestHost.CountBands(TestHost.Image(view), Rectangle.FromLTRB((int)c.X + 2, (int)c.Y + 1, (int)Math.Ceiling(c.X + c.Width / 4 - 2), (int)Math.Ceiling(c.Bottom - 1)), p => p.ToArgb() == colour);
         }
 
         /// <summary>The change of the day's last tick on the previous close, in percent.</summary>

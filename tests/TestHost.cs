@@ -72,12 +72,19 @@ namespace Tests
         /// <summary>The lines of text (bands of pixel rows less than 6 apart) drawn in the colour.</summary>
         public static int CountBands(Bitmap bmp, Color color)
         {
+            return CountBands(bmp, new Rectangle(Point.Empty, bmp.Size), c => c.ToArgb() == color.ToArgb());
+        }
+
+        /// <summary>The lines drawn (bands of pixel rows less than 6 apart) in area, where a pixel matches.</summary>
+        public static int CountBands(Bitmap bmp, Rectangle area, Func<Color, bool> match)
+        {
+            area.Intersect(new Rectangle(Point.Empty, bmp.Size));
             int bands = 0, last = -100;
-            for (int y = 0; y < bmp.Height; y++)
+            for (int y = area.Top; y < area.Bottom; y++)
             {
                 bool found = false;
-                for (int x = 0; x < bmp.Width && !found; x++)
-                    found = bmp.GetPixel(x, y).ToArgb() == color.ToArgb();
+                for (int x = area.Left; x < area.Right && !found; x++)
+                    found = match(bmp.GetPixel(x, y));
                 if (!found)
                     continue;
                 if (y - last >= 6)
