@@ -51,6 +51,13 @@ namespace BRITEZA.RENRILIN.Controls
             base.OnVisibleChanged(e);
         }
 
+        /// <summary>The window only shows figures: the keys stay with the owner.</summary>
+        protected override void OnGotFocus(EventArgs e)
+        {
+            base.OnGotFocus(e);
+            owner.Focus();
+        }
+
         protected override void OnPaint(PaintEventArgs e)
         {
             if (image != null)

@@ -335,6 +335,51 @@ namespace Tests
             }
         }
 
+        /// <summary>The saved date and price of the start and of the end of the one mark under the container.</summary>
+        static string[] Ends(string container)
+        {
+            XmlElement d = Saved(container).Single();
+            return new[] { d.GetAttribute("sD") + " " + d.GetAttribute("sP"), d.GetAttribute("eD") + " " + d.GetAttribute("eP") };
+        }
+
+        [Fact]
+        public void ADragOnAHandleOfALineOrSegmentMovesThatEndOnly()
+        {
+            using (TestHost t = new TestHost())
+            {
+                KLineView v = Open(t, "SZ:000001");
+                Draw(v, "直线", 300, 150, 400, 170);
+                string[] line = Ends("LINEOBJ");
+                Drag(v, 400, 170, 450, 120);
+                Assert.Equal(line[0], Ends("LINEOBJ")[0]);
+                Assert.NotEqual(line[1], Ends("LINEOBJ")[1]);
+                Draw(v, "线段", 300, 200, 400, 240);
+                string[] segment = Ends("LINESEGMENTOBJ");
+                Drag(v, 300, 200, 250, 260);
+                Assert.NotEqual(segment[0], Ends("LINESEGMENTOBJ")[0]);
+                Assert.Equal(segment[1], Ends("LINESEGMENTOBJ")[1]);
+            }
+        }
+
+        [Fact]
+        public void OnlyTheMarkUnderThePointerIsSelectedAndMovedNotOneHoveredBefore()
+        {
+            using (TestHost t = new TestHost())
+            {
+                KLineView v = Open(t, "SZ:000001");
+                Draw(v, "黄金分割线", 800, 40, 800, 200);
+                Draw(v, "直线", 300, 150, 400, 170);
+                Click(v);
+                DrawGoldLineData gold = Center.DrawGoldLineObj.CurrStockLineData.Data.Single();
+                float start = gold.StartP;
+                KLineTests.Mouse(v, "MouseMove", MouseButtons.None, 700, 200);
+                Drag(v, 350, 160, 350, 130);
+                Assert.Equal(-1, Center.DrawGoldLineObj.SelectedIndex);
+                Assert.Equal(start, gold.StartP);
+                AssertAt(Center.DrawLineObj.CurrStockLineData.Data.Single().StartPoint, 300, 120);
+            }
+        }
+
         /// <summary>Pixels below the level at y where the chart differs from the plain chart with only the label written.</summary>
         static int LabelDiff(Bitmap plain, Bitmap marks, string label, float y)
         {

@@ -137,6 +137,9 @@ namespace Tests
                 FinancialInfoTests.Key(v, Keys.Right);
                 Assert.True(fly.Visible);
                 Assert.Equal(249, xy.Current);
+                // The floating window shown leaves the keys with the chart.
+                Application.DoEvents();
+                Assert.True(v.Focused);
                 FinancialInfoTests.Key(v, Keys.Left);
                 Assert.Equal(248, xy.Current);
                 FinancialInfoTests.Key(v, Keys.Up);

@@ -139,6 +139,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ALinkedCodeWithoutDataLeavesTheTableDrawnEmpty()
+        {
+            using (TestHost t = new TestHost())
+            {
+                PriceDetailView prices = t.Open<PriceDetailView>("价量明细 StockCode=SZ:000001");
+                PriceView view = t.Open<PriceView>("F1价量明细 StockCode=SZ:000001");
+                prices.StockCode = new StockCode(ExchangeType.SZ, "300999");
+                Application.DoEvents();
+                // The image shown, not drawn again here.
+                Bitmap shown = (Bitmap)typeof(PriceView).GetMethod("GetImage", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(view, null);
+                Assert.Equal(0, TestHost.CountBands(shown, new Style().TagColor));
+            }
+        }
+
+        [Fact]
         public void AnotherViewsCodeResetsTheTableToItsFirstRow()
         {
             using (TestHost t = new TestHost())

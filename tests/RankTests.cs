@@ -148,6 +148,30 @@ namespace Tests
         }
 
         [Fact]
+        public void TheFocusStopsAtTheLastDrawnRowOfAList()
+        {
+            using (TestHost t = new TestHost())
+            {
+                try
+                {
+                    RankPanel sz = t.Open<RankPanel>("综合排名 Exchange=SZ");
+                    PriceDetailView prices = t.Open<PriceDetailView>("价量明细 StockCode=SH:600000");
+                    Rank rise = Ranks(sz)[0];
+                    int rows = Rows(sz, 1);
+                    Click(sz, 1, rows);
+                    FinancialInfoTests.Key(sz, Keys.Down);
+                    Focus(sz, 1, rows);
+                    FinancialInfoTests.Key(sz, Keys.Enter);
+                    Assert.Equal(new StockCode(ExchangeType.SZ, rise.Items.Last().StockId), prices.StockCode);
+                }
+                finally
+                {
+                    RestoreStockList();
+                }
+            }
+        }
+
+        [Fact]
         public void ShenzhenAndNoExchangeTakeTheMarketFromTheFirstDigitAndACodeThatStubsDataDoesNotHoldTakesNoRow()
         {
             using (TestHost t = new TestHost())

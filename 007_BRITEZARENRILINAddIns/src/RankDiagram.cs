@@ -188,7 +188,7 @@ namespace BRITEZA.RENRILIN.AddIns
         }
 
         //获取当前排行的股票
-        private StockCode GetStockCode(string stockId)
+        internal StockCode GetStockCode(string stockId)
         {
             // With no exchange set, the market comes from the first digit: below 6 means SZ,
             // otherwise SH. The first character must be a digit or int.Parse throws.

@@ -1,9 +1,11 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using BRITEZA.RENRILIN.AddIn;
+using BRITEZA.RENRILIN.Client.Common;
 using BRITEZA.RENRILIN.Controls;
 using BRITEZA.RENRILIN.Entity;
 using BRITEZA.RENRILIN.Entity.Interface;
@@ -201,12 +203,13 @@ namespace BRITEZA.RENRILIN.AddIns
         #endregion 重载基类事件
 
         /// <summary>
-        /// 焦点排名限于 1..12，焦点行限于该排名的证券个数，然后重画（重画时记下焦点证券）。
+        /// 焦点排名限于 1..12，焦点行限于该排名画出的行数（有行情数据的证券），然后重画（重画时记下焦点证券）。
         /// </summary>
         void MoveFocus(int module, int row)
         {
             diagram.FocusModule = Math.Max(1, Math.Min(module, ranks.Length));
-            diagram.FocusRow = Math.Max(1, Math.Min(row, ranks[diagram.FocusModule - 1].Items.Length));
+            int rows = ranks[diagram.FocusModule - 1].Items.Count(i => !string.IsNullOrEmpty(i.StockId) && StockDA.Get(diagram.GetStockCode(i.StockId)) != null);
+            diagram.FocusRow = Math.Max(1, Math.Min(row, rows));
             Draw();
         }
 

@@ -133,6 +133,7 @@ namespace BRITEZA.RENRILIN.AddIns
                 diagram.IsFirstLoad=true;
                 diagram.Count = 0;
                 OnDataChanged();
+                this.Draw();
                 Request();
             }
         }
@@ -163,6 +164,7 @@ namespace BRITEZA.RENRILIN.AddIns
                     diagram.IsFirstLoad = true;
                     diagram.Count = 0;
                     OnDataChanged();
+                    this.Draw();
                     Request();
                     // Only a local change is broadcast to linked views.
                     if (this.StockChanged != null)

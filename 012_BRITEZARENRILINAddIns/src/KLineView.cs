@@ -255,9 +255,9 @@ namespace BRITEZA.RENRILIN.AddIns
 
         }
         /// <summary>
-        /// Hit test over every line. Later indices and later checks overwrite earlier matches, so
-        /// the last matching line wins, and a body hit (rmMove) overrides an endpoint hit on the
-        /// same line.
+        /// Hit test over every line. Later indices overwrite earlier matches, so the last matching
+        /// line wins, and an endpoint hit (rmStart/rmEnd) is kept over a body hit on the same
+        /// line.
         /// </summary>
         public override DrawResizeMode GetSelectedObject(int x, int y)
         {
@@ -299,6 +299,8 @@ namespace BRITEZA.RENRILIN.AddIns
                     OnIndex = i;
                     this.ResizeMode = DrawResizeMode.rmEnd;
                 }
+                if (OnIndex == i)
+                    continue;
 
                 // Vertical line: hit if within 4 px horizontally, over the whole height.
                 if (e.X == s.X)
@@ -577,6 +579,8 @@ namespace BRITEZA.RENRILIN.AddIns
                     OnIndex = i;
                     this.ResizeMode = DrawResizeMode.rmEnd;
                 }
+                if (OnIndex == i)
+                    continue;
 
                 if (e.X == s.X)
                 {

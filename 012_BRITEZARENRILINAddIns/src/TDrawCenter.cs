@@ -336,14 +336,16 @@ namespace BRITEZA.RENRILIN.AddIns
         public DrawResizeMode HasSelectedObject(int x, int y)
         {
             DrawResizeMode mode = DrawResizeMode.rmNone;
-            // The first object reporting a hit wins, and rmNone means no object is under (x, y).
+            // The first object reporting a hit wins, the others are cleared, and rmNone means no
+            // object is under (x, y).
             foreach (var item in FObjs)
             {
-                mode = item.Value.GetSelectedObject(x, y);
                 if (mode != DrawResizeMode.rmNone)
                 {
-                    break;
+                    item.Value.OnIndex = -1;
+                    continue;
                 }
+                mode = item.Value.GetSelectedObject(x, y);
             }
             return mode;
         }
