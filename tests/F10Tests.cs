@@ -130,6 +130,29 @@ namespace Tests
         }
 
         [Fact]
+        public void AFailedDownloadShowsTheHintAndWritesNoFile()
+        {
+            Dictionary<string, string> settings = (Dictionary<string, string>)typeof(VersionUtility).GetProperty("Settings", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null, null);
+            string address = settings["F10Address"];
+            settings["F10Address"] = "file:///nowhere/F10/";
+            try
+            {
+                using (TestHost t = new TestHost())
+                {
+                    F10 view = t.Open<F10>("F10 StockCode=SZ:000002");
+                    for (DateTime end = DateTime.Now.AddSeconds(2); DateTime.Now < end; )
+                        Application.DoEvents();
+                    Assert.StartsWith("\n\n提示:", Text(view));
+                    Assert.False(File.Exists(Path.Combine(Local, "F10/000002.f10")));
+                }
+            }
+            finally
+            {
+                settings["F10Address"] = address;
+            }
+        }
+
+        [Fact]
         public void AFileOfTheTradingDayIsReadBackAndAStaleOneIsDownloadedAgain()
         {
             using (TestHost t = new TestHost())

@@ -270,7 +270,8 @@ namespace BRITEZA.RENRILIN.AddIns
                 wc.DownloadDataAsync(uri, stockCode);
                 wc.DownloadDataCompleted += delegate(object sender, DownloadDataCompletedEventArgs e)
                 {
-                    if (((StockCode)e.UserState).Equals(stockCode))
+                    // A failed or cancelled download has no Result: the files read before stay shown.
+                    if (e.Error == null && !e.Cancelled && ((StockCode)e.UserState).Equals(stockCode))
                     {
                         count--;
                         if (File.Exists(physicalPath))
