@@ -65,16 +65,19 @@ namespace BRITEZA.RENRILIN.AddIns
                 }));
             }
             // Puts the thumb where the visible window is. With Maximum 30, Count 50 and EndIndex
-            // 39, Value = 30 - (50 - 39 - 1) = 20.
-            if (diagram.StartIndex == 0)
+            // 39, Value = 30 - (50 - 39 - 1) = 20. Also set on the scroll bar's own thread.
+            this.vScrollBarPrice.Invoke(new MethodInvoker(() =>
             {
-                vScrollBarPrice.Value = 0;
-            }
-            else
-            {
-                //滚动条跳转到最新
-                vScrollBarPrice.Value = vScrollBarPrice.Maximum - (diagram.Count - diagram.EndIndex - 1);
-            }
+                if (diagram.StartIndex == 0)
+                {
+                    vScrollBarPrice.Value = 0;
+                }
+                else
+                {
+                    //滚动条跳转到最新
+                    vScrollBarPrice.Value = vScrollBarPrice.Maximum - (diagram.Count - diagram.EndIndex - 1);
+                }
+            }));
             //如果显示的数据是最新的
             if (diagram.Count != preCount && diagram.EndIndex == (preCount - 1))
             {
