@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using BRITEZA.RENRILIN.AddIn;
 using BRITEZA.RENRILIN.AddIns;
@@ -74,11 +75,35 @@ namespace Tests
                 LoadSchemeStatusToolStripItem label = t.Item<LoadSchemeStatusToolStripItem>();
                 t.Host.Broker.Publish(AddInHost.OnLoadTopic, t.Host, new DataEventArgs<ProgressData>(new ProgressData(0, 2, "正在加载")));
                 Assert.Equal("正在加载", label.Text);
+                Assert.True(label.Available);
                 Assert.Equal(Cursors.WaitCursor, t.Window.Cursor);
 
                 t.Host.LoadDocuments(new[] { "财务信息" });
                 Assert.Equal("功能方案加载完成", label.Text);
+                Assert.True(label.Available);
                 Assert.Equal(Cursors.Default, t.Window.Cursor);
+
+                // Progress from another thread reaches the window on its own.
+                Exception error = null;
+                Control.CheckForIllegalCrossThreadCalls = true;
+                try
+                {
+                    Thread loader = new Thread(() =>
+                    {
+                        try { t.Host.Broker.Publish(AddInHost.OnLoadTopic, t.Host, new DataEventArgs<ProgressData>(new ProgressData(1, 3, "后台加载"))); }
+                        catch (Exception e) { error = e; }
+                    });
+                    loader.Start();
+                    while (loader.IsAlive)
+                        Application.DoEvents();
+                }
+                finally
+                {
+                    Control.CheckForIllegalCrossThreadCalls = false;
+                }
+                Assert.Null(error);
+                Assert.Equal("后台加载", label.Text);
+                Assert.Equal(Cursors.WaitCursor, t.Window.Cursor);
             }
         }
     }

@@ -23,8 +23,9 @@ namespace BRITEZA.RENRILIN.AddIns
         }
 
         /// <summary>
-        /// Progress may arrive off the UI thread, so the text update goes through Owner.Invoke when
-        /// required. Nothing happens while the label is not on a tool strip.
+        /// Progress may arrive off the UI thread, so the cursor, text and visibility updates go
+        /// through Owner.Invoke when required. The label shows each message while loading and the
+        /// last one after. Nothing happens while the label is not on a tool strip.
         /// </summary>
         [EventSubscription("topic://BRITEZA.RENRILIN.Interface/AddIn/OnLoad")]
         public void OnLoadFunctionScheme(Object sender, DataEventArgs<ProgressData> e)
@@ -33,23 +34,24 @@ namespace BRITEZA.RENRILIN.AddIns
             {
                 // The cursor goes back to default only when Current equals Count (for example 5 of
                 // 5). Any other pair shows the wait cursor.
-                this.Owner.FindForm().Cursor = (e.Data.Current == e.Data.Count) ? Cursors.Default : Cursors.WaitCursor;
                 if (this.Owner.InvokeRequired)
                 {
                     this.Owner.Invoke(new Action<ProgressData>((data) =>
                     {
+                        this.Owner.FindForm().Cursor = (data.Current == data.Count) ? Cursors.Default : Cursors.WaitCursor;
                         this.Text = data.Message;
+                        this.Visible = true;
                         this.Owner.Refresh();
                     }), e.Data);
 
                 }
                 else
                 {
+                    this.Owner.FindForm().Cursor = (e.Data.Current == e.Data.Count) ? Cursors.Default : Cursors.WaitCursor;
                     this.Text = e.Data.Message;
+                    this.Visible = true;
                     this.Owner.Refresh();
                 }
-
-                this.Visible = (e.Data.Current == e.Data.Count);
             }
         }
     }
