@@ -90,6 +90,7 @@ namespace BRITEZA.RENRILIN.AddIns
             bound.Y += lineHeight;
             style.DrawString("报告日期", style.TagColor, bound, StringAlignment.Near, f, g);
             style.DrawString(fi.ReportDate.ToString(), style.OtherColor, bound, StringAlignment.Far, f, g);
+            f.Dispose();
         }
     }
     

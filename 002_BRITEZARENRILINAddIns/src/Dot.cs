@@ -65,7 +65,8 @@ namespace BRITEZA.RENRILIN.AddIns
         private void DrawBackground(Graphics g)
         {
 
-            g.FillEllipse(new SolidBrush(fillcolor), this.ClientRectangle);
+            using (SolidBrush brush = new SolidBrush(fillcolor))
+                g.FillEllipse(brush, this.ClientRectangle);
 
         }
 

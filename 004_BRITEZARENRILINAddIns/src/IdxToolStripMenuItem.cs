@@ -20,6 +20,7 @@ namespace BRITEZA.RENRILIN.AddIns
             ToolCenter.IdxManageCenter.IdxToolCenterForm form = new ToolCenter.IdxManageCenter.IdxToolCenterForm();
             form.Icon = BRITEZA.RENRILIN.Entity.VersionUtility.GetObject<System.Drawing.Icon>("logo");
             form.ShowDialog();
+            form.Dispose();
         }
         /// <summary>
         /// The toolbar and menu are separate entry points, and a published "IdxToolStripItem" topic

@@ -113,6 +113,7 @@ namespace BRITEZA.RENRILIN.AddIns
             };
             // Blocks until the strategy centre closes.
             form.ShowDialog();
+            form.Dispose();
         }
 
 

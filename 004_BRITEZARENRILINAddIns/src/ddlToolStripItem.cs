@@ -39,6 +39,7 @@ namespace BRITEZA.RENRILIN.AddIns
             DataLoad.Form1 form = new DataLoad.Form1();
             form.Icon = BRITEZA.RENRILIN.Entity.VersionUtility.GetObject<System.Drawing.Icon>("logo");
             form.ShowDialog();
+            form.Dispose();
         }
     }
 }

@@ -222,6 +222,7 @@ namespace BRITEZA.RENRILIN.AddIns
                         float y2 = bounds.Y + bounds.Height - i * lineDifferValue / (screenMax - screenMin) * bounds.Height;
                         Pen pen = new Pen(style.EqualColor);
                         g.DrawLine(pen, new PointF(x, y), new PointF(x2, y2));
+                        pen.Dispose();
                     }
                 }
             }
@@ -269,6 +270,7 @@ namespace BRITEZA.RENRILIN.AddIns
                         }
                         Pen pen = new Pen(color);
                         g.DrawLine(pen, new PointF(x, y), new PointF(x2, y2));
+                        pen.Dispose();
                     }
                 }
             }

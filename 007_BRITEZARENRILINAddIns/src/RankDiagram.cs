@@ -90,7 +90,7 @@ namespace BRITEZA.RENRILIN.AddIns
             style.DrawRectangle(bounds, style.ForeColor, g);
             // The caption takes a 20-pixel band at the top; the grid rectangle below starts 20
             // pixels down to match.
-            style.DrawString(caption, style.OtherColor, new RectangleF(bounds.X + 2f, bounds.Y + 2f, bounds.Width - 4f, bounds.Y + 20f), StringAlignment.Center, g);
+            style.DrawString(caption, style.OtherColor, new RectangleF(bounds.X + 2f, bounds.Y + 2f, bounds.Width - 4f, 20f), StringAlignment.Center, g);
             RectangleF rf = new RectangleF(bounds.X + 2f, bounds.Y + 20f, bounds.Width - 4, bounds.Height - 20f);
 
             rowHeight = (rf.Height - 2f) / rows;
@@ -263,7 +263,7 @@ namespace BRITEZA.RENRILIN.AddIns
                     if (focusModule == (int)rank.RankingType && count == focusRow)
                         focusStockId = item.StockId;
                     // Shanghai indexes show three decimals; everything else shows two.
-                    if (si.InstrumentType == InstrumentType.Index && exchange == ExchangeType.SH)
+                    if (si.InstrumentType == InstrumentType.Index && sc.Exchange == ExchangeType.SH)
                         decimals = 3;
                     else
                         decimals = 2;

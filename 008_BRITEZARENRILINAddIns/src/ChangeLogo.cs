@@ -22,6 +22,8 @@ namespace BRITEZA.RENRILIN.AddIns
 
         public void Init(string up,string down)
         {
+            while (tableLPChangeStocks.Controls.Count > 0)
+                tableLPChangeStocks.Controls[0].Dispose();
             tableLPChangeStocks.Controls.Clear();
             Label lbUpStockName = new Label();
             lbUpStockName.ForeColor = Color.Yellow;

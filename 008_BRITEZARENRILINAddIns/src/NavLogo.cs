@@ -21,6 +21,8 @@ namespace BRITEZA.RENRILIN.AddIns
         {            
             Label[] navStockDatas = new Label[2];
 
+            while (tableLayoutPanelLogo.Controls.Count > 0)
+                tableLayoutPanelLogo.Controls[0].Dispose();
             tableLayoutPanelLogo.Controls.Clear();
 
             for (int i = 0; i < 2; i++)

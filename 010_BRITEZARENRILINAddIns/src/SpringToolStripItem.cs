@@ -21,7 +21,9 @@ namespace BRITEZA.RENRILIN.AddIns
             get
             {
                 // The width is recomputed on every read. With an owner width of 500 and other
-                // items totalling 300, it is 500 - 13 - 300 = 187.
+                // items totalling 300, it is 500 - 13 - 300 = 187. With no owner it keeps its size.
+                if (Owner == null)
+                    return base.Size;
                 int width = 13;
                 foreach (ToolStripItem control in Owner.Items)
                 {
