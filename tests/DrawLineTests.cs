@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -295,6 +296,43 @@ namespace Tests
                 Menu(v, "画线", "删除所有画线");
                 Assert.True(Drawn(hidden, Image(v), Around(mid.X, mid.Y)) > 0);
                 Assert.Empty(Saved("LINEOBJ"));
+            }
+        }
+
+        [Fact]
+        public void EveryDownloadedMarkIsTheSystemsAndAFailedDownloadKeepsTheLinesHad()
+        {
+            Dictionary<string, string> settings = (Dictionary<string, string>)typeof(VersionUtility).GetProperty("Settings", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null, null);
+            string url = settings["AnalysisLineUrl"], served = Path.GetTempFileName();
+            // Comments before the first mark of a security and after the last.
+            string xml = File.ReadAllText(new Uri(url).LocalPath);
+            xml = xml.Replace("<LINEOBJ><T1><S600000><S1>", "<LINEOBJ><T1><S600000><S1><!-- 分析师 -->");
+            xml = xml.Replace("</S1></S600000></T1></LINESEGMENTOBJ>", "<!-- 分析师 --></S1></S600000></T1></LINESEGMENTOBJ>");
+            File.WriteAllText(served, xml, System.Text.Encoding.GetEncoding("GB2312"));
+            try
+            {
+                settings["AnalysisLineUrl"] = new Uri(served).AbsoluteUri;
+                using (TestHost t = new TestHost())
+                {
+                    Open(t, "SH:600000");
+                    Assert.Equal("sys", Center.DrawLineObj.CurrStockLineData.Data.Single().Author);
+                    Assert.Equal("sys", Center.DrawLineSegmentObj.CurrStockLineData.Data.Single().Author);
+                }
+                Restart();
+                settings["AnalysisLineUrl"] = "file:///nowhere/SysDrawObj.xml";
+                using (TestHost t = new TestHost())
+                {
+                    t.Open<KLineView>("K线图 StockCode=SH:600000");
+                    for (DateTime end = DateTime.Now.AddSeconds(1); DateTime.Now < end; )
+                        Application.DoEvents();
+                    Assert.False(File.Exists(Sys + ".tmp"));
+                    Assert.Equal("sys", Center.DrawLineObj.CurrStockLineData.Data.Single().Author);
+                }
+            }
+            finally
+            {
+                settings["AnalysisLineUrl"] = url;
+                File.Delete(served);
             }
         }
 

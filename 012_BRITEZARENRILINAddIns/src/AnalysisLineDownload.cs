@@ -81,10 +81,10 @@ namespace BRITEZA.RENRILIN.AddIns
                     completedHandlerAdded = true;
                     webClient.DownloadFileCompleted += (sender, e) =>
                         {
-                            // The handler runs only when the "cdt" values of the current and
-                            // downloaded files differ; when they match the .tmp file is deleted
-                            // below.
-                            if (CompareXMlFile(AppDomain.CurrentDomain.BaseDirectory + "SysDrawObj.xml", AppDomain.CurrentDomain.BaseDirectory + "SysDrawObj.xml.tmp"))
+                            // The handler runs only when the download succeeded and the "cdt"
+                            // values of the current and downloaded files differ; otherwise the .tmp
+                            // file is deleted below.
+                            if (e.Error == null && !e.Cancelled && CompareXMlFile(AppDomain.CurrentDomain.BaseDirectory + "SysDrawObj.xml", AppDomain.CurrentDomain.BaseDirectory + "SysDrawObj.xml.tmp"))
                             {
                                 //need to modify the author
                                 XmlDocument xml = new XmlDocument();
@@ -101,7 +101,7 @@ namespace BRITEZA.RENRILIN.AddIns
                             }
                             else
                             {
-                                //otherwise delete the tmp file
+                                //otherwise delete the tmp file (a failed download may leave part of one)
                                 if (File.Exists(AppDomain.CurrentDomain.BaseDirectory + "SysDrawObj.xml.tmp"))
                                     File.Delete(AppDomain.CurrentDomain.BaseDirectory + "SysDrawObj.xml.tmp"); 
                             }
@@ -122,7 +122,7 @@ namespace BRITEZA.RENRILIN.AddIns
         private void ModifyAnalysisAuthor(XmlNode node)
         {
             // Recurses into the first child and the next sibling, so one call on a node also walks
-            // the siblings that follow it.
+            // the siblings that follow it; a leaf not named with "D" goes on to its next sibling.
             if (node == null)
                 return;
             if (node.ChildNodes.Count > 0)
@@ -139,10 +139,12 @@ namespace BRITEZA.RENRILIN.AddIns
                     for (int i = 0; i < node.ParentNode.ChildNodes.Count; i++)
                     {
                         XmlElement element = node.ParentNode.ChildNodes[i] as XmlElement;
-                        if (element.HasAttribute("auth"))
+                        if (element != null && element.HasAttribute("auth"))
                             element.SetAttribute("auth", "sys");
                     }
                 }
+                else
+                    ModifyAnalysisAuthor(node.NextSibling);
             }
         }
         /// <summary>

@@ -1120,6 +1120,9 @@ namespace BRITEZA.RENRILIN.AddIns
                     for (int i = 0; i < node.ParentNode.ChildNodes.Count; i++)
                     {
                         XmlElement ele = node.ParentNode.ChildNodes[i] as XmlElement;
+                        // A comment among the marks is no mark.
+                        if (ele == null)
+                            continue;
                         TT data = new TT();
                         data.AccessType = OperateTag.otNone;
                         data.AccessTag = StrToInt(ele.GetAttribute("tag"));
