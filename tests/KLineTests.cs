@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using BRITEZA.CoreManagement;
 using BRITEZA.IRealTimeDataMgr;
 using BRITEZA.IndexCenterCore.Common;
 using BRITEZA.RENRILIN.AddIns;
@@ -175,7 +176,8 @@ namespace Tests
                     if (dialog == null)
                         return;
                     ok.Stop();
-                    Controls(dialog).OfType<NumericUpDown>().First().Value = 5;
+                    foreach (NumericUpDown first in Controls(dialog).OfType<NumericUpDown>().Take(1))
+                        first.Value = 5;
                     Controls(dialog).OfType<Button>().First(b => b.Text == "确定").PerformClick();
                 };
                 ok.Start();
@@ -185,6 +187,12 @@ namespace Tests
                     Mouse(v, "MouseDoubleClick", MouseButtons.Left, 5, macd.Top + 5);
                     Assert.Equal(new float[] { 5, 26, 9 }, IDXUtility.GetParms("MACD"));
                     Assert.NotEqual(dif, ((IndexResultSet)result.GetValue(portion)).Lines[0].CurrentValues[249]);
+
+                    // An indicator whose parameters are described has no inputs: OK keeps its parameters.
+                    ((IndexInfo)typeof(KLinePortion).GetField("info", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(portion)).ParasDescription = "短期、长期、平滑";
+                    ok.Start();
+                    Mouse(v, "MouseDoubleClick", MouseButtons.Left, 5, macd.Top + 5);
+                    Assert.Equal(new float[] { 5, 26, 9 }, IDXUtility.GetParms("MACD"));
                 }
                 finally
                 {

@@ -53,10 +53,10 @@ namespace BRITEZA.RENRILIN.AddIns
                 }
             }
 
-            if (ShowDialog() == DialogResult.OK)
+            if (ShowDialog() == DialogResult.OK && pnl.Controls.Count > 0)
             {
-                // The caller's list is refilled in place only on OK, and Cancel leaves it
-                // untouched.
+                // The caller's list is refilled in place only on OK with inputs built; Cancel, or
+                // a described indicator without inputs, leaves it untouched.
                 parms.Clear();
                 parms.AddRange(GetParms());
                 return true;
