@@ -195,8 +195,9 @@ namespace BRITEZA.RENRILIN.AddIns
 
 
             xyStatus.Count = kLineData.Length;
-            // Shows the last N bars, e.g. 500 bars with N = 120 gives Offset 380.
-            xyStatus.Offset = kLineData.Length - xyStatus.N;
+            // Shows the last N bars, e.g. 500 bars with N = 120 gives Offset 380; fewer bars than N
+            // start at the first.
+            xyStatus.Offset = Math.Max(kLineData.Length - xyStatus.N, 0);
 
             int start = (xyStatus.Offset > 0 ? xyStatus.Offset : 0);						// 起始显示数据
             int end = (xyStatus.End < indexdata.Length ? xyStatus.End : indexdata.Length - 1);	// 结束显示数据
