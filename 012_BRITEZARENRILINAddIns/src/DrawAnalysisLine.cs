@@ -251,13 +251,14 @@ namespace BRITEZA.RENRILIN.AddIns
 
         #region 注入驱动
         /// <summary>
-        /// Returns false with date and time set to 0 when x falls outside the loaded bars.
+        /// Returns false with date and time set to 0 when x falls outside the loaded bars, or none
+        /// are loaded.
         /// </summary>
         private bool ConvertXtoN(float x, out int date, out int time)
         {
             int index = XYUtility.GetIndex(x, kLineDiagram.XYStatus.N, kLineDiagram.XYStatus.Offset, kLineDiagram.Bounds);
 
-            if (index < 0 || index >= kLineDiagram.PeriodData.Length)
+            if (kLineDiagram.PeriodData == null || index < 0 || index >= kLineDiagram.PeriodData.Length)
             {
 
                 date = 0;
@@ -282,11 +283,10 @@ namespace BRITEZA.RENRILIN.AddIns
             x = 0;
             if (kLineDiagram.PeriodData == null)
                 return false;
-            // If no bar matches, FindIndex returns -1, and that index is still converted to an x
-            // and reported as success.
+            // If no bar matches, FindIndex returns -1 and the conversion fails.
             int index = Array.FindIndex<KLineData>(kLineDiagram.PeriodData, data => data.TradeDate == date && data.TradeTime == time);
             x = XYUtility.GetX(index, kLineDiagram.XYStatus.N, kLineDiagram.XYStatus.Offset, kLineDiagram.Bounds);
-            return true;
+            return index >= 0;
         }
         private bool ConvertPtoY(float price, out float y)
         {
