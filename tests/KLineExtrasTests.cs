@@ -193,6 +193,16 @@ namespace Tests
                         ClassicNewsMineManage.Switch(ClassicNewsMineType.XinWen, true);
                     }
                 }
+
+                // Zoomed out, a diamond reaches over the bar before, which has no item: a double-click there opens nothing.
+                Until(() => diamond(20261118) > 20);
+                FinancialInfoTests.Key(v, Keys.Down);
+                FinancialInfoTests.Key(v, Keys.Down);
+                x = X(v, 20261118) - 3;
+                KLineTests.Mouse(v, "MouseMove", MouseButtons.None, x, 40);
+                Active(v);
+                KLineTests.Mouse(v, "MouseDoubleClick", MouseButtons.Left, x, 40);
+                Assert.Empty(Application.OpenForms.OfType<NewsMineView>());
             }
         }
 

@@ -35,15 +35,16 @@ namespace BRITEZA.RENRILIN.AddIns
         {
             this.chart = chart as KLineView;
             this.diagram = diagram;
-            // A double-click opens the viewer only when it falls inside a drawn diamond; the point
-            // is taken from xyStatus, not from the event arguments.
+            // A double-click opens the viewer only when it falls inside a drawn diamond whose bar
+            // showed items at the last hover; the point is taken from xyStatus, not from the event
+            // arguments.
             chart.MouseDoubleClick += (sender, e) =>
                 {
                     if (e.Button == System.Windows.Forms.MouseButtons.Left)
                     {
                         if (kd != null && flagItems != null)
                         {
-                            if (path.IsVisible(xyStatus.X, xyStatus.Y))
+                            if (path.IsVisible(xyStatus.X, xyStatus.Y) && currentIDs != null && currentIDs.Count > 0)
                             {
                                 PopUp(xyStatus.X, xyStatus.Y);
                             }
