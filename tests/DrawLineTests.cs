@@ -328,6 +328,14 @@ namespace Tests
                     Assert.False(File.Exists(Sys + ".tmp"));
                     Assert.Equal("sys", Center.DrawLineObj.CurrStockLineData.Data.Single().Author);
                 }
+                // A file beside the program cut short: the chart opens without analyst lines.
+                File.WriteAllText(Sys, "<?xml version=\"1.0\"?><DRAWOBJ><LINEOBJ>");
+                Restart();
+                using (TestHost t = new TestHost())
+                {
+                    Assert.NotNull(TestHost.Image(t.Open<KLineView>("K线图 StockCode=SH:600000")));
+                    Assert.Null(Center.DrawLineObj.CurrStockLineData);
+                }
             }
             finally
             {

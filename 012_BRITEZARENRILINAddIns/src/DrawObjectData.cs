@@ -271,14 +271,15 @@ namespace BRITEZA.RENRILIN.AddIns
         {
             try
             {
-                // With no system file, SysDataDocument stays as it was (null at first), and
-                // LoadSystemData then loads nothing.
+                // With no system file, or one that can't be read, SysDataDocument stays as it was
+                // (null at first), and LoadSystemData then loads nothing.
                 if (System.IO.File.Exists(sysdataDocFile))
                 {
                     //加载已存在的数据文件
-                    sysdataDocument = new XmlDocument();
-                    sysdataDocument.XmlResolver = null;
-                    sysdataDocument.Load(sysdataDocFile);
+                    XmlDocument document = new XmlDocument();
+                    document.XmlResolver = null;
+                    document.Load(sysdataDocFile);
+                    sysdataDocument = document;
                 }
 
                 return true;
