@@ -208,6 +208,14 @@ namespace Tests
                 Assert.Empty(Saved("LINESEGMENTOBJ"));
                 Assert.Equal(0, Drawn(plain, Image(v), Around(425, 165)));
 
+                // Parallel lines dragged up move up.
+                Draw(v, "平行线", 600, 200, 700, 180);
+                Drag(v, 650, 190, 650, 150);
+                float y;
+                TDrawInfoObj.Instance.DoConvertPtoY(Center.DrawPLineObj.CurrStockLineData.Data.Single().StartP, out y);
+                Assert.InRange(y, 159, 161);
+                FinancialInfoTests.Key(v, Keys.Delete);
+
                 Draw(v, "直线", 300, 150, 400, 170);
                 Click(v, 350, 160);
                 Menu(v, "删除该对象");

@@ -302,7 +302,7 @@ namespace BRITEZA.RENRILIN.AddIns
                     return false;
             }
             // Screen Ys are taken from the stored prices before the X fields change. The prices
-            // are then converted back from these Ys.
+            // are then converted back from these Ys moved by dY.
             float startY, endY, NY;
             if (!DrawInfoObj.DoConvertPtoY(pData.StartP, out startY))    //价格坐标
                 startY = 0;
@@ -322,21 +322,21 @@ namespace BRITEZA.RENRILIN.AddIns
                 pData.StartTime = time;
             }
             float P;
-            if (DrawInfoObj.DoConvertYtoP(startY, out P))
+            if (DrawInfoObj.DoConvertYtoP(startY + dY, out P))
                 pData.StartP = P;
             if (DrawInfoObj.DoConvertXtoN(pData.EX, out date, out time))
             {
                 pData.EndDate = date;
                 pData.EndTime = time;
             }
-            if (DrawInfoObj.DoConvertYtoP(endY, out P))
+            if (DrawInfoObj.DoConvertYtoP(endY + dY, out P))
                 pData.EndP = P;
             if (DrawInfoObj.DoConvertXtoN(pData.WHnX, out date, out time))
             {
                 pData.NDate = date;
                 pData.NTime = time;
             }
-            if (DrawInfoObj.DoConvertYtoP(NY, out P))
+            if (DrawInfoObj.DoConvertYtoP(NY + dY, out P))
                 pData.NP = P;
             // The row is marked as modified so the change is saved.
             OOP.PushMdyOperateTag(ref pData.AccessType);
