@@ -316,15 +316,24 @@ namespace Tests
             string xml = File.ReadAllText(new Uri(url).LocalPath);
             xml = xml.Replace("<LINEOBJ><T1><S600000><S1>", "<LINEOBJ><T1><S600000><S1><!-- 分析师 -->");
             xml = xml.Replace("</S1></S600000></T1></LINESEGMENTOBJ>", "<!-- 分析师 --></S1></S600000></T1></LINESEGMENTOBJ>");
+            xml = xml.Replace("<CHANGED", "<TAGOBJ><T1><S600000><S1><D1 opr=\"1\" tag=\"1\" auth=\"\" dt=\"2026-12-11 15:00:00\" type=\"1\" sD=\"20260917\" sT=\"0\" sP=\"7.5\" dX=\"0\" dY=\"0\" /></S1></S600000></T1></TAGOBJ><CHANGED");
             File.WriteAllText(served, xml, System.Text.Encoding.GetEncoding("GB2312"));
             try
             {
                 settings["AnalysisLineUrl"] = new Uri(served).AbsoluteUri;
                 using (TestHost t = new TestHost())
                 {
-                    Open(t, "SH:600000");
+                    KLineView v = Open(t, "SH:600000");
                     Assert.Equal("sys", Center.DrawLineObj.CurrStockLineData.Data.Single().Author);
                     Assert.Equal("sys", Center.DrawLineSegmentObj.CurrStockLineData.Data.Single().Author);
+                    // A hidden analyst tag is not hit.
+                    PointF tag = Center.DrawTagLienObj.CurrStockLineData.Data.Single().StartPoint;
+                    KLineTests.Mouse(v, "MouseMove", MouseButtons.None, (int)tag.X, (int)tag.Y + 8);
+                    Assert.Equal(Cursors.SizeAll, v.Cursor);
+                    Center.IsShowSystemLine = false;
+                    KLineTests.Mouse(v, "MouseMove", MouseButtons.None, (int)tag.X, (int)tag.Y + 8);
+                    Center.IsShowSystemLine = true;
+                    Assert.Equal(Cursors.Default, v.Cursor);
                 }
                 Restart();
                 settings["AnalysisLineUrl"] = "file:///nowhere/SysDrawObj.xml";

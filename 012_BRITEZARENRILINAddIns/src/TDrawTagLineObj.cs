@@ -260,6 +260,9 @@ namespace BRITEZA.RENRILIN.AddIns
             for (int i = 0; i < n; i++)
             {
                 TagLineData aTagLineData = CurrStockLineData.Data[i];
+                // Tags tagged as deleted, and system tags while hidden, cannot be selected.
+                if (OOP.ContainsDelOperateTag(aTagLineData.AccessType) || (aTagLineData.Author == "sys" && !drawCenter.IsShowSystemLine))
+                    continue;
 
                 point = aTagLineData.StartPoint;
                 PointF[] pArray = GetTagPoints(point, aTagLineData.type);
