@@ -10,6 +10,10 @@ namespace BRITEZA.RENRILIN.AddIns
     {
         private KLineView chart;
         private RectangleF rect;
+        /// <summary>
+        /// Where the drag started: the corner of the box that stays put.
+        /// </summary>
+        private Point anchor;
 
         public ZoneZoomDiagram(KLineView chart, KLineDiagram kDig)
         {
@@ -22,6 +26,7 @@ namespace BRITEZA.RENRILIN.AddIns
                 {
                     rect.X = e.X;
                     rect.Y = e.Y;
+                    anchor = e.Location;
                     chart.ActionStatus = ActionStatus.Zoom;
                 }
             };
@@ -60,25 +65,27 @@ namespace BRITEZA.RENRILIN.AddIns
             {
                 if (chart.ActionStatus == ActionStatus.Zoom && kDig.Bounds.Contains(e.Location))
                 {
-                    // Keeps the width and height positive while dragging in any direction, so the
-                    // anchor moves to whichever corner is smaller.
-                    if (e.X > rect.X)
+                    // Keeps the width and height positive while dragging in any direction: the box
+                    // spans the anchor and the pointer, its corner at whichever is smaller.
+                    if (e.X > anchor.X)
                     {
-                        rect.Width = e.X - rect.X;
+                        rect.Width = e.X - anchor.X;
+                        rect.X = anchor.X;
                     }
                     else
                     {
-                        rect.Width = rect.Right - e.X;
+                        rect.Width = anchor.X - e.X;
                         rect.X = e.X;
                     }
 
-                    if (e.Y > rect.Y)
+                    if (e.Y > anchor.Y)
                     {
-                        rect.Height = e.Y - rect.Y;
+                        rect.Height = e.Y - anchor.Y;
+                        rect.Y = anchor.Y;
                     }
                     else
                     {
-                        rect.Height = rect.Bottom - e.Y;
+                        rect.Height = anchor.Y - e.Y;
                         rect.Y = e.Y;
                     }
                 }
