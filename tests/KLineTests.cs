@@ -156,6 +156,12 @@ namespace Tests
                 Assert.Equal(10 * S.RowHeight, fly.ClientSize.Height);
                 FinancialInfoTests.Key(v, Keys.Escape);
                 Assert.False(fly.Visible);
+
+                // A futures bar has a holding row more.
+                v.StockCode = new StockCode(ExchangeType.GZQH, "IF2612");
+                FinancialInfoTests.Key(v, Keys.Right);
+                Application.DoEvents();
+                Assert.Equal(11 * S.RowHeight, fly.ClientSize.Height);
             }
         }
 

@@ -118,9 +118,10 @@ namespace BRITEZA.RENRILIN.AddIns {
             if (ki.TradeTime > 0) { 
                 tradeDay = string.Format("{0}{1:00时00分}", tradeDay, ki.TradeTime);
             }
-            // Width fits the header text plus the two border pixels; height is always ten rows,
-            // whatever rows follow.
-            Size = new Size((int)Math.Ceiling(g.MeasureString(tradeDay, style.DefaultFont).Width) + 2, (int)Math.Ceiling(rowHeight * 10));
+            // Width fits the header text plus the two border pixels; height is ten rows, and one
+            // more for each futures row (holding, settlement) drawn below.
+            int rows = 10 + (info.InstrumentType == InstrumentType.Futures ? (ki.FinalPx > 0 ? 2 : 1) : 0);
+            Size = new Size((int)Math.Ceiling(g.MeasureString(tradeDay, style.DefaultFont).Width) + 2, (int)Math.Ceiling(rowHeight * rows));
             style.DrawString(tradeDay, style.TagColor, jj, StringAlignment.Center, g);
 
             jj.Y += rowHeight;
