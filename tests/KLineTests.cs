@@ -205,6 +205,13 @@ namespace Tests
                     IDXUtility.SetParms("MACD", new List<float> { 12, 26, 9 });
                 }
 
+                // Hovering the title shows the indicator's comment just below it.
+                RectangleF title = (RectangleF)typeof(KLinePortion).GetField("titleBounds", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(portion);
+                Mouse(v, "MouseMove", MouseButtons.None, (int)title.X + 5, (int)title.Y + 5);
+                ToolTip tip = (ToolTip)typeof(KLinePortion).GetField("toolTip", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(portion);
+                Control shown = (Control)typeof(ToolTip).GetField("tooltip_window", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tip);
+                Assert.Equal(v.PointToScreen(new Point((int)title.X + 20, (int)title.Y + 30)), shown.Location);
+
                 int y = Pane(v, 1).Top;
                 Mouse(v, "MouseMove", MouseButtons.None, 100, y);
                 Assert.Equal(ActionStatus.SplitHover, v.ActionStatus);

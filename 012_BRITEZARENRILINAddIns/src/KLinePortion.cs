@@ -703,7 +703,8 @@ namespace BRITEZA.RENRILIN.AddIns
                         toolTip.Draw += new DrawToolTipEventHandler(toolTip_Draw);
                     }
                 }
-                Point pos = chart.ParentForm.PointToScreen(new Point((int)titleBounds.X + 20, (int)titleBounds.Y + 30));
+                // The title's point in the chart, as Show takes it: in the top-level window.
+                Point pos = chart.TopLevelControl.PointToClient(chart.PointToScreen(new Point((int)titleBounds.X + 20, (int)titleBounds.Y + 30)));
                 toolTip.Show("0", chart.TopLevelControl, pos.X, pos.Y); 
             }
             else
