@@ -70,12 +70,13 @@ namespace BRITEZA.RENRILIN.AddIns
                             }
                             break;
                         case PositionType.Vision:
-                            // Vision positions are percentages that scale the bounds origin, e.g.
-                            // X_Pos 50 with Bounds.X 20 gives 20 * 1.5 = 30.
-                            g.DrawLine(pen, pi.Bounds.X * (1 + element.PositionList[i].X_Pos / 100),
-                                pi.Bounds.Y * (1 + element.PositionList[i].Y_Pos / 100),
-                                pi.Bounds.X * (1 + element.PositionList[i + 1].X_Pos / 100),
-                                pi.Bounds.Y * (1 + element.PositionList[i + 1].Y_Pos / 100));
+                            // Vision positions are percentages of the bounds' width and height from
+                            // their top-left corner, e.g. X_Pos 50 with Bounds.X 20 and Width 400
+                            // gives 220.
+                            g.DrawLine(pen, pi.Bounds.X + pi.Bounds.Width * element.PositionList[i].X_Pos / 100,
+                                pi.Bounds.Y + pi.Bounds.Height * element.PositionList[i].Y_Pos / 100,
+                                pi.Bounds.X + pi.Bounds.Width * element.PositionList[i + 1].X_Pos / 100,
+                                pi.Bounds.Y + pi.Bounds.Height * element.PositionList[i + 1].Y_Pos / 100);
                             break;
                     }
                 }

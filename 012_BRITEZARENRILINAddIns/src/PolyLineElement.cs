@@ -47,13 +47,14 @@ namespace BRITEZA.RENRILIN.AddIns
                             break;
                         // Index positions are bar indexes in x and data values in y. When a
                         // segment starts left of the visible first bar (offset), it is drawn from
-                        // getX(offset) at one third of the height above the bottom, not from its
-                        // true start point.
+                        // getX(offset) at the segment's value at that bar.
                         case PositionType.Index:
                             //点的x绝对值小于offset且下一个点的x绝对值值大于offset
                             if (element.PositionList[i].X_Pos < offset && element.PositionList[i + 1].X_Pos > offset)
                             {
-                                g.DrawLine(pen, getX(offset), pi.Bounds.Bottom - pi.Bounds.Height / 3f, 
+                                float value = element.PositionList[i].Y_Pos + (element.PositionList[i + 1].Y_Pos - element.PositionList[i].Y_Pos)
+                                    * (offset - element.PositionList[i].X_Pos) / (element.PositionList[i + 1].X_Pos - element.PositionList[i].X_Pos);
+                                g.DrawLine(pen, getX(offset), XYUtility.GetY(value, pi.Range, pi.Offset, pi.Bounds), 
                                     getX((int)element.PositionList[i + 1].X_Pos), XYUtility.GetY(element.PositionList[i + 1].Y_Pos, pi.Range, pi.Offset, pi.Bounds));
                             }
                             //点的x大于等于offset
@@ -64,12 +65,13 @@ namespace BRITEZA.RENRILIN.AddIns
                             }
                             break;
                         case PositionType.Relative:
-                            // Relative positions scale the portion's X and Y origin by (1 +
-                            // percent/100). For example, X 100 at 20% gives 120.
-                            g.DrawLine(pen, pi.Bounds.X * (1 + element.PositionList[i].X_Pos / 100),
-                                                     pi.Bounds.Y * (1 + element.PositionList[i].Y_Pos / 100),
-                                                     pi.Bounds.X * (1 + element.PositionList[i + 1].X_Pos / 100),
-                                                     pi.Bounds.Y * (1 + element.PositionList[i + 1].Y_Pos / 100));
+                            // Relative positions are percentages of the portion's width and height
+                            // from its top-left corner. For example, X 20% of a width 400 at X 100
+                            // gives 180.
+                            g.DrawLine(pen, pi.Bounds.X + pi.Bounds.Width * element.PositionList[i].X_Pos / 100,
+                                                     pi.Bounds.Y + pi.Bounds.Height * element.PositionList[i].Y_Pos / 100,
+                                                     pi.Bounds.X + pi.Bounds.Width * element.PositionList[i + 1].X_Pos / 100,
+                                                     pi.Bounds.Y + pi.Bounds.Height * element.PositionList[i + 1].Y_Pos / 100);
                             break;
                     }
                 }

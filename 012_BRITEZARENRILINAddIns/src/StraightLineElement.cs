@@ -59,13 +59,13 @@ namespace BRITEZA.RENRILIN.AddIns
                 }
                 break;
               case PositionType.RelativelyXY:
-                // Percentages here scale the panel's X and Y origin rather than its width and
-                // height, so with Bounds.X of 10 an X_Pos of 50 gives 15.
+                // Percentages of the panel's width and height from its top-left corner, so with
+                // Bounds.X of 10 and Width 400 an X_Pos of 50 gives 210.
                 g.DrawLine(pen,
-                  pi.Bounds.X * (1f + element.PositionList[i].X_Pos / 100),
-                  pi.Bounds.Y * (1f + element.PositionList[i].Y_Pos / 100),
-                  pi.Bounds.X * (1f + element.PositionList[i + 1].X_Pos / 100),
-                  pi.Bounds.Y * (1f + element.PositionList[i + 1].Y_Pos / 100));
+                  pi.Bounds.X + pi.Bounds.Width * element.PositionList[i].X_Pos / 100,
+                  pi.Bounds.Y + pi.Bounds.Height * element.PositionList[i].Y_Pos / 100,
+                  pi.Bounds.X + pi.Bounds.Width * element.PositionList[i + 1].X_Pos / 100,
+                  pi.Bounds.Y + pi.Bounds.Height * element.PositionList[i + 1].Y_Pos / 100);
                 break;
             }
           }
@@ -108,9 +108,10 @@ namespace BRITEZA.RENRILIN.AddIns
             {
               xRight = pi.Bounds.Right;
               xLeft = slopes1 * xRight + k;
-              if (xLeft < 0)
+              // A line running up past the panel top is cut where it meets the top edge.
+              if (xLeft < pi.Bounds.Top)
               {
-                xLeft = 19;
+                xLeft = pi.Bounds.Top;
                 xRight = (xLeft - k) / slopes1;
               }
             }
