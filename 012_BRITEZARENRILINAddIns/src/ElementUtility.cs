@@ -133,7 +133,8 @@ namespace BRITEZA.RENRILIN.AddIns
             break;
         }
       }
-      else if (float.IsNaN(length) || float.IsInfinity(length))
+      // An infinite (or NaN) slope gives a vertical segment.
+      else if (float.IsNaN(slopes) || float.IsInfinity(slopes))
       {
         switch (extendTag)
         {
@@ -254,27 +255,26 @@ namespace BRITEZA.RENRILIN.AddIns
       switch (extendTag)
       {
         case 1:
-          // The length == 0 tests mean a negative length in this branch matches none of the cases
-          // and returns both points at (0, 0).
-          if (slopes == 0 && length == 0)
+          // A zero or negative length runs to the panel's edges, as above.
+          if (slopes == 0 && length <= 0)
           {
             posOut[0] = p0;
             posOut[1].X = pi.Bounds.Left;
             posOut[1].Y = p0.Y;
           }
-          else if (slopes > 0 && length == 0)
+          else if (slopes > 0 && length <= 0)
           {
             posOut[0] = p0;
             posOut[1].X = p0.X - xGap1;
             posOut[1].Y = p0.Y + yGap1;
           }
-          else if (slopes > 0 && length > 0)
+          else if (slopes >= 0 && length > 0)
           {
             posOut[0] = p0;
             posOut[1].X = p0.X - xGap;
             posOut[1].Y = p0.Y + yGap;
           }
-          else if (slopes < 0 && length == 0)
+          else if (slopes < 0 && length <= 0)
           {
             posOut[0] = p0;
             posOut[1].X = p0.X - xGap1;
@@ -289,7 +289,7 @@ namespace BRITEZA.RENRILIN.AddIns
 
           break;
         case 2:
-          if (slopes == 0 && length == 0)
+          if (slopes == 0 && length <= 0)
           {
             // A flat both-way line spans the full panel width from right to left.
             posOut[0].X = pi.Bounds.Right;
@@ -314,7 +314,7 @@ namespace BRITEZA.RENRILIN.AddIns
 
           break;
         default:
-          if (slopes == 0 && length == 0)
+          if (slopes == 0 && length <= 0)
           {
             posOut[0] = p0;
             posOut[1].X = pi.Bounds.Left;
