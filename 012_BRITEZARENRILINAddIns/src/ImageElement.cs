@@ -19,8 +19,9 @@ namespace BRITEZA.RENRILIN.AddIns
         public static void Draw(IconElement element, PortionInfo pi, int offset, int end, Get getX, float unitWidth, Style style, Graphics g)
         {
             float x = 0f, y = 0f;
-            // When no known icon or custom file is found, a blank 24x24 bitmap is drawn.
-            Bitmap img = new Bitmap(24, 24);
+            // When no known icon or custom file is found, a blank 24x24 bitmap is drawn. The
+            // bitmap is disposed after drawing, which also releases the custom file.
+            Bitmap img = null;
 
             if (ElementUtility.StockIcons.ContainsKey(element.IconTag))
                 img = ElementUtility.StockIcons[element.IconTag].ToBitmap();
@@ -43,6 +44,8 @@ namespace BRITEZA.RENRILIN.AddIns
                         img = new Bitmap(tempPath);
                 }
             }
+            if (img == null)
+                img = new Bitmap(24, 24);
             switch (element.PositionType)
             {
                 case PositionType.Fixed:
@@ -213,6 +216,7 @@ namespace BRITEZA.RENRILIN.AddIns
                         break;
                     }
             }
+            img.Dispose();
         }
     }
 }

@@ -15,9 +15,9 @@ namespace BRITEZA.RENRILIN.AddIns
       using (Brush pen = new SolidBrush(element.TextColor))
       {
         SizeF sizeF;
-        // The text is measured in 12pt Arial but drawn below in SystemFonts.DefaultFont, so
-        // alignment and clamping use the measured size, not the drawn size.
-        sizeF = g.MeasureString(element.Text, new Font("Arial", 12, FontStyle.Regular));
+        // The text is measured in the font it is drawn in below, so alignment and clamping use
+        // the drawn size.
+        sizeF = g.MeasureString(element.Text, SystemFonts.DefaultFont);
 
         float fx = 0;
         float fy = 0;
