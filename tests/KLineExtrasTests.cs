@@ -203,6 +203,13 @@ namespace Tests
                 Active(v);
                 KLineTests.Mouse(v, "MouseDoubleClick", MouseButtons.Left, x, 40);
                 Assert.Empty(Application.OpenForms.OfType<NewsMineView>());
+
+                // A security the client doesn't know yet, from a linked view, has no items.
+                PriceDetailView prices = t.Open<PriceDetailView>("价量明细 StockCode=SH:600000");
+                prices.StockCode = new StockCode(ExchangeType.SZ, "300999");
+                Application.DoEvents();
+                Assert.Equal(prices.StockCode, v.StockCode);
+                Assert.Equal(0, KLineTests.Count(KLineTests.Image(v), new Rectangle(0, 36, v.Width, 9), Color.Red));
             }
         }
 

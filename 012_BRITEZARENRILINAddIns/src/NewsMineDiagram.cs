@@ -107,9 +107,9 @@ namespace BRITEZA.RENRILIN.AddIns
 
         public void DrawElement(int i, float x, float w, Style style, Graphics g)
         {
-            // Draws only for non-index stocks and only when the flags match the visible bar count;
-            // otherwise the flag at i could belong to a different bar.
-            if (!sd.Get<StockInfo>().IsIndex && flagItems != null && xyStatus != null && flagItems.Length == xyStatus.Count && flagItems.Length > i)
+            // Draws only for known non-index stocks and only when the flags match the visible bar
+            // count; otherwise the flag at i could belong to a different bar.
+            if (sd != null && !sd.Get<StockInfo>().IsIndex && flagItems != null && xyStatus != null && flagItems.Length == xyStatus.Count && flagItems.Length > i)
             {
                 if (flagItems[i] > 0)
                 {
@@ -212,6 +212,9 @@ namespace BRITEZA.RENRILIN.AddIns
             // The list is replaced before the requests start, so items of a previous stock are not
             // mixed with the new ones.
             classicNewsMineList = new ClassicNewsMineList();
+            // A security the client doesn't know (no StockData) has no items to ask for.
+            if (stockData == null)
+                return;
             DataTable GongGaoDt = new DataTable();
             DataTable XinWenDt = new DataTable();
             DataTable DianPingDt = new DataTable();
