@@ -314,10 +314,11 @@ namespace BRITEZA.RENRILIN.AddIns
 
           break;
         default:
+          // Forward runs to the right.
           if (slopes == 0 && length <= 0)
           {
             posOut[0] = p0;
-            posOut[1].X = pi.Bounds.Left;
+            posOut[1].X = pi.Bounds.Right;
             posOut[1].Y = p0.Y;
           }
           else if (slopes > 0)
@@ -329,7 +330,7 @@ namespace BRITEZA.RENRILIN.AddIns
           else if (slopes < 0)
           {
             posOut[0] = p0;
-            posOut[1].X = p0.X - xGap;
+            posOut[1].X = p0.X + xGap;
             posOut[1].Y = p0.Y + yGap;
           }
           break;
