@@ -627,6 +627,9 @@ namespace BRITEZA.RENRILIN.AddIns
             // example, dy = 50 with equal x gives k = 50000, which is steep enough to act as
             // vertical.
             float k = (endY - startY) / ((endX - startX) + 0.001f);
+            // A level segment above or below the area never meets it, so it is not drawn.
+            if (k == 0 && (y1 < drawInfoObj.Bounds.Top || y1 > drawInfoObj.Bounds.Bottom))
+                return;
             // Each end is first slid along the line to the left or right edge and then to the top
             // or bottom edge. The second end is placed from the already clipped first end, which
             // still lies on the same line.
