@@ -151,6 +151,10 @@ namespace Tests
             Assert.Equal(new[] { 10, 15.5f, 15.5f, 15.5f, 15.5f, (10 * 1.2f - 1) * 1.5f + 0.5f }, last(KLineDataUtility.GetKLineData(kd, sb, -1)), new Near());
             // Anchored at the second marker (bar 4, the last bar before the Saturday): only that item.
             Assert.Equal(new[] { 10, 10, 10, 10, 10, 10 * 1.2f - 1 }, last(KLineDataUtility.GetKLineData(kd, sb, -5)), new Near());
+
+            // An ex-date after the last bar adjusts no bar.
+            sb.Items.Add(new StockBonusItem { ExDate = 20260120, Bonus = 1 });
+            Assert.Equal(last(forward), last(KLineDataUtility.GetKLineData(kd, sb, int.MaxValue)), new Near());
         }
 
         class Near : IEqualityComparer<float>

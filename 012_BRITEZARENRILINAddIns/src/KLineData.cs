@@ -74,7 +74,8 @@ namespace BRITEZA.RENRILIN.AddIns
                         // index carries over between bonus items, so the search resumes after the
                         // previous match. Items must be in ascending ExDate order for every
                         // ex-date to be found. index becomes the first bar dated on or after the
-                        // ex-date.
+                        // ex-date; it stays at previous when no bar is.
+                        int previous = index;
                         for (int j = index + 1; j < data.Count; j++)
                         {
                             if (j > 0)
@@ -107,8 +108,8 @@ namespace BRITEZA.RENRILIN.AddIns
                             }
                         }
                         // index 0 means the ex-date falls on or before the first bar, so there are
-                        // no earlier bars to adjust.
-                        if (index != 0)
+                        // no earlier bars to adjust; an ex-date after the last bar adjusts none.
+                        if (index != 0 && index != previous)
                         {
                             for (int j = index - 1; j >= 0; j--)
                             {
