@@ -303,6 +303,9 @@ namespace Tests
             KLineData[] hours = KLineDataUtility.GetKLineData(fives, KLineDataPeriods.M60);
             Assert.Equal(new[] { 1030, 1130, 1400, 1500 }, hours.Select(k => k.TradeTime));
             Assert.Equal(new object[] { 12f, 23f, 23.5f, 12f, 12f }, new object[] { hours[1].OpenPx, hours[1].LastPx, hours[1].HighPx, hours[1].LowPx, hours[1].TradeQty });
+            // A last bar of less than 5 minutes closes the hour pending before it.
+            KLineData[] open = fives.Take(47).Concat(new[] { new KLineData { TradeDate = 20260213, TradeTime = 1457, OpenPx = 47, LastPx = 47, HighPx = 47, LowPx = 47, TradeQty = 1 } }).ToArray();
+            Assert.Equal(new[] { 1030, 1130, 1400, 1457 }, KLineDataUtility.GetKLineData(open, KLineDataPeriods.M60).Select(k => k.TradeTime));
         }
 
         class Bars : IRealTimeDataMgr

@@ -530,7 +530,7 @@ namespace BRITEZA.RENRILIN.AddIns
         /// Groups scale consecutive 5-minute bars into one bar stamped with the time of its last
         /// bar. With scale 3, bars at 940, 945 and 950 become one bar at 950, its high and low
         /// taken over those three. Bars whose TradeTime is not a multiple of 5 are skipped and do
-        /// not count.
+        /// not count, except the last, which closes the pending group so that it is not lost.
         /// </summary>
         private static KLineData[] GetMinKLineData(KLineData[] kd, int scale)
         {
@@ -546,7 +546,7 @@ namespace BRITEZA.RENRILIN.AddIns
             for (int i = 0; i < kd.Length; i++)
             {
                 //去除不足5分钟的数据
-                if (kd[i].TradeTime % 5 != 0)
+                if (kd[i].TradeTime % 5 != 0 && i < kd.Length - 1)
                 {
                     continue;
                 }
