@@ -528,8 +528,9 @@ namespace BRITEZA.RENRILIN.AddIns
     {
       if (Tier && bmp != null)
       {
-        // Draws on a copy so the base image stays unlayered; the previous copy is replaced without
-        // being disposed.
+        // Draws on a copy so the base image stays unlayered; the previous copy is disposed.
+        if (cacheImage != null)
+          cacheImage.Dispose();
         cacheImage = bmp.Clone() as Bitmap;
         using (Graphics g = Graphics.FromImage(cacheImage))
         {

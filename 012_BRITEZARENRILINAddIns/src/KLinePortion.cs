@@ -519,6 +519,7 @@ namespace BRITEZA.RENRILIN.AddIns
                         if (img != null)
                         {
                             graphic.DrawImage(img, Point.Empty);
+                            img.Dispose();
                         }
                         DrawDetail(xyStatus.Current, style, new RectangleF(0, 0, 0, header.Height), graphic);
                     }
