@@ -135,9 +135,9 @@ namespace BRITEZA.RENRILIN.AddIns
                                                      bounds.Width - 4f - 6f - width,
                                                     height
                                                 );
-            // This X is taken from bounds.Width alone, without adding bounds.X.
+            // The arrow column is the last 10 pixels less the margin, from bounds.X like the others.
             RectangleF icoDataBounds = new RectangleF(
-                                                    bounds.Width - 4f - 6f,
+                                                    bounds.X + bounds.Width - 4f - 6f,
                                                     bounds.Y + 2f,
                                                     10,
                                                     height

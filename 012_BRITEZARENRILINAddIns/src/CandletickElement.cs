@@ -71,7 +71,8 @@ namespace BRITEZA.RENRILIN.AddIns
                         {
                             if ((closeY - y) > 1)
                             {
-                                g.FillRectangle(downPen.Brush, x - single / 2, y, single, closeY - y);
+                                using (Brush brush = downPen.Brush)
+                                    g.FillRectangle(brush, x - single / 2, y, single, closeY - y);
                             }
                             else
                             {

@@ -167,6 +167,8 @@ namespace BRITEZA.RENRILIN.AddIns
                     gPath2.FillMode = FillMode.Winding;
                     g.FillPath(b, gPath2);
                 }
+                gPath1.Dispose();
+                gPath2.Dispose();
             }
         }
     }

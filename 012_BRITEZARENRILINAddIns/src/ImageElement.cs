@@ -79,7 +79,7 @@ namespace BRITEZA.RENRILIN.AddIns
                                             y -= img.Height;
                                             break;
                                         case 3://居中
-                                            y = pi.Bounds.Top + pi.Bounds.Height / 2;
+                                            y = pi.Bounds.Top + pi.Bounds.Height / 2 - img.Height / 2;
                                             break;
                                         case 4://居上
                                             y = pi.Bounds.Top + 2;
@@ -136,7 +136,7 @@ namespace BRITEZA.RENRILIN.AddIns
                                                 y -= img.Height;
                                                 break;
                                             case 3://居中
-                                                y = pi.Bounds.Top + pi.Bounds.Height / 2;
+                                                y = pi.Bounds.Top + pi.Bounds.Height / 2 - img.Height / 2;
                                                 break;
                                             case 4://居上
                                                 y = pi.Bounds.Top + 2;
@@ -189,7 +189,7 @@ namespace BRITEZA.RENRILIN.AddIns
                                             y -= img.Height;
                                             break;
                                         case 3://居中
-                                            y = pi.Bounds.Top + pi.Bounds.Height / 2;
+                                            y = pi.Bounds.Top + pi.Bounds.Height / 2 - img.Height / 2;
                                             break;
                                         case 4://居上
                                             y = pi.Bounds.Top + 2;

@@ -60,7 +60,8 @@ namespace BRITEZA.RENRILIN.AddIns
                         {
                             float x = getX(i);
                             float y = XYUtility.GetY(values[i], pi.Range, pi.Offset, pi.Bounds);
-                            if (x >= 0)
+                            // A slot with no value (NaN) draws no bar.
+                            if (x >= 0 && !float.IsNaN(y))
                             {
                                 // Rising or flat bars are outlined and falling bars are filled.
                                 if (kd[i].LastPx >= kd[i].OpenPx)
@@ -78,7 +79,8 @@ namespace BRITEZA.RENRILIN.AddIns
                                 {
                                     if (width > 1.0f)
                                     {
-                                        g.FillRectangle(downPen.Brush, x - (width / 2), y, width, y0 - y);
+                                        using (Brush brush = downPen.Brush)
+                                            g.FillRectangle(brush, x - (width / 2), y, width, y0 - y);
                                     }
                                     else
                                     {

@@ -153,6 +153,7 @@ namespace BRITEZA.RENRILIN.AddIns
                         // compare with PDate.
                         int index = Convert.ToInt32(kd[XYUtility.GetIndex(x, xyStatus.N, xyStatus.Offset, diagram.Bounds)].GetDate().ToString("yyyyMMdd"));
                         int count = 0;
+                        Font font = new Font("宋体", 10);
                         for (int i = 0; i < classicNewsMineList.ClassicNewsMines.Count; i++)
                         {
                             if (index == classicNewsMineList.ClassicNewsMines[i].PDate)
@@ -161,7 +162,7 @@ namespace BRITEZA.RENRILIN.AddIns
                                 string title = classicNewsMineList.ClassicNewsMines[i].Title;
                                 // Titles wider than 240 pixels are cut to 14 characters plus an
                                 // ellipsis to fit the 250 wide box.
-                                if (g.MeasureString(title, new Font("宋体", 10)).Width > 240)
+                                if (g.MeasureString(title, font).Width > 240)
                                 {
                                     title = "★ " + title.Substring(0, 14) + "…";
                                 }
@@ -189,9 +190,10 @@ namespace BRITEZA.RENRILIN.AddIns
                                 // caller learns what area the tooltip covers.
                                 getBounds(rc);
                                 style.FillRectangle(rc, Color.White, g);
-                                style.DrawString(title, Color.Black, rc, StringAlignment.Near, new Font("宋体", 10), g);
+                                style.DrawString(title, Color.Black, rc, StringAlignment.Near, font, g);
                             }
                         }
+                        font.Dispose();
                     }
                 }
             }

@@ -176,6 +176,7 @@ namespace BRITEZA.RENRILIN.AddIns
             KLineData[] kLineData = StockDA.Load<KLineData>(stockcode);
             if (kLineData == null || kLineData.Length == 0)
             {
+                gcache.Dispose();
                 return;
             }
 
@@ -185,6 +186,7 @@ namespace BRITEZA.RENRILIN.AddIns
             KLineData[] indexdata = StockDA.Load<KLineData>(indexcode);
             if (indexdata == null || indexdata.Length == 0)
             {
+                gcache.Dispose();
                 return;
             }
 
@@ -271,13 +273,18 @@ namespace BRITEZA.RENRILIN.AddIns
             }
             #endregion
 
+            gcache.Dispose();
             this.DrawMain();
         }
         void DrawMain()
         {
             Graphics g = this.CreateGraphics();
             // Nothing is drawn until a cache image exists.
-            if (cacheImage == null) return;
+            if (cacheImage == null)
+            {
+                g.Dispose();
+                return;
+            }
             g.DrawImage(cacheImage, new Point(0, 0));
 
             #region 标尺线
@@ -289,6 +296,7 @@ namespace BRITEZA.RENRILIN.AddIns
 
             g.DrawLine(penTag, (indexofx + 0.5f) * unitWidth, 0, (indexofx + 0.5f) * unitWidth, this.Bounds.Height);
             #endregion
+            g.Dispose();
 
         }
 

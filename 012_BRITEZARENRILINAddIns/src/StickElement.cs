@@ -86,7 +86,8 @@ namespace BRITEZA.RENRILIN.AddIns
                                     }
                                     else
                                     {
-                                        g.FillRectangle(pen.Brush, price - stickWidth / 2, sticky, stickWidth, stickHeight);
+                                        using (Brush brush = pen.Brush)
+                                            g.FillRectangle(brush, price - stickWidth / 2, sticky, stickWidth, stickHeight);
                                     }
                                 }
                                 else

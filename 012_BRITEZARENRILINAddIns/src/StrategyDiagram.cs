@@ -164,10 +164,9 @@ namespace BRITEZA.RENRILIN.AddIns
             // the top edge of the graphics surface.
             float y = 0;
             // A blank 24x24 bitmap is the fallback when the icon id is unknown, so the sizes used
-            // below stay defined and drawing never fails on a missing icon.
-            Bitmap bit = new Bitmap(24, 24);
-            if (ElementUtility.Icons.ContainsKey(strategyResult.IconId))
-                bit = ElementUtility.Icons[strategyResult.IconId].ToBitmap();
+            // below stay defined and drawing never fails on a missing icon. Either is disposed
+            // after drawing.
+            Bitmap bit = ElementUtility.Icons.ContainsKey(strategyResult.IconId) ? ElementUtility.Icons[strategyResult.IconId].ToBitmap() : new Bitmap(24, 24);
             // Both branches apply the same colour, so buy and sell icons are drawn alike.
             if (isBuy)
             {
@@ -232,6 +231,7 @@ namespace BRITEZA.RENRILIN.AddIns
                     g.DrawImage(bit, getX(i) - unitWidth / 3 + 1, y, width, width);
                 }
             }
+            bit.Dispose();
         }
     }
 }

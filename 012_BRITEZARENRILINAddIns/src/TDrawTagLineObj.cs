@@ -344,10 +344,9 @@ namespace BRITEZA.RENRILIN.AddIns
             obj.StartTime = StrToInt(node.GetAttribute("sT"));
             obj.StartP = StrToFloat(node.GetAttribute("sP"));
 
-            // The delta is parsed as an int although it is saved as a float, so any fractional
-            // part of the pixel remainder is lost on load.
-            obj.deltaX = StrToInt(node.GetAttribute("dX"));
-            obj.deltaY = StrToInt(node.GetAttribute("dY"));
+            // The delta is saved and read as a float, so the pixel remainder comes back whole.
+            obj.deltaX = StrToFloat(node.GetAttribute("dX"));
+            obj.deltaY = StrToFloat(node.GetAttribute("dY"));
         }
         #endregion
     }

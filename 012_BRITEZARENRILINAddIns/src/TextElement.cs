@@ -47,7 +47,7 @@ namespace BRITEZA.RENRILIN.AddIns
                     //右对齐
                     case 2: fx -= sizeF.Width; break;
                     //垂直对齐
-                    case 3: fy = pi.Bounds.Top + pi.Bounds.Height / 2; break;
+                    case 3: fy = pi.Bounds.Top + pi.Bounds.Height / 2 - sizeF.Height / 2; break;
                     //上对齐
                     case 4: fy = pi.Bounds.Top + 1; break;
                     //下对齐
@@ -96,7 +96,7 @@ namespace BRITEZA.RENRILIN.AddIns
                   //右对齐
                   case 2: fx -= sizeF.Width; break;
                   //垂直对齐
-                  case 3: fy = pi.Bounds.Top + pi.Bounds.Height / 2; break;
+                  case 3: fy = pi.Bounds.Top + pi.Bounds.Height / 2 - sizeF.Height / 2; break;
                   //上对齐
                   case 4: fy = pi.Bounds.Top + 1; break;
                   //下对齐
@@ -139,7 +139,7 @@ namespace BRITEZA.RENRILIN.AddIns
                   //右对齐
                   case 2: fx -= sizeF.Width; break;
                   //垂直对齐
-                  case 3: fy = pi.Bounds.Top + pi.Bounds.Height / 2; break;
+                  case 3: fy = pi.Bounds.Top + pi.Bounds.Height / 2 - sizeF.Height / 2; break;
                   //上对齐
                   case 4: fy = pi.Bounds.Top + 1; break;
                   //下对齐
