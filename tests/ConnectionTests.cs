@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using BRITEZA.RENRILIN.AddIn;
 using BRITEZA.RENRILIN.AddIns;
@@ -84,24 +83,7 @@ namespace Tests
                 Assert.Equal(Cursors.Default, t.Window.Cursor);
 
                 // Progress from another thread reaches the window on its own.
-                Exception error = null;
-                Control.CheckForIllegalCrossThreadCalls = true;
-                try
-                {
-                    Thread loader = new Thread(() =>
-                    {
-                        try { t.Host.Broker.Publish(AddInHost.OnLoadTopic, t.Host, new DataEventArgs<ProgressData>(new ProgressData(1, 3, "后台加载"))); }
-                        catch (Exception e) { error = e; }
-                    });
-                    loader.Start();
-                    while (loader.IsAlive)
-                        Application.DoEvents();
-                }
-                finally
-                {
-                    Control.CheckForIllegalCrossThreadCalls = false;
-                }
-                Assert.Null(error);
+                Assert.Null(TestHost.OnAnotherThread(() => t.Host.Broker.Publish(AddInHost.OnLoadTopic, t.Host, new DataEventArgs<ProgressData>(new ProgressData(1, 3, "后台加载")))));
                 Assert.Equal("后台加载", label.Text);
                 Assert.Equal(Cursors.WaitCursor, t.Window.Cursor);
             }

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using BRITEZA.RENRILIN.AddIn;
 using BRITEZA.RENRILIN.AddIns;
@@ -242,24 +241,7 @@ namespace Tests
                 PriceView view = Scrolling(t);
                 FinancialInfoTests.Key(view, Keys.PageDown);
                 Bar(view).Value = 0;
-                Exception error = null;
-                Control.CheckForIllegalCrossThreadCalls = true;
-                try
-                {
-                    Thread quote = new Thread(() =>
-                    {
-                        try { t.Host.Broker.Publish(BRITEZA.RENRILIN.Entity.Interface.StockQuoteTopicNames.QuoteDataUpdate, t.Host.StockQuote, EventArgs.Empty); }
-                        catch (Exception e) { error = e; }
-                    });
-                    quote.Start();
-                    while (quote.IsAlive)
-                        Application.DoEvents();
-                }
-                finally
-                {
-                    Control.CheckForIllegalCrossThreadCalls = false;
-                }
-                Assert.Null(error);
+                Assert.Null(TestHost.OnAnotherThread(() => t.Host.Broker.Publish(BRITEZA.RENRILIN.Entity.Interface.StockQuoteTopicNames.QuoteDataUpdate, t.Host.StockQuote, EventArgs.Empty)));
                 Assert.Equal(Row(view, "StartIndex"), Bar(view).Value);
             }
         }

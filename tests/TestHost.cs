@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using BRITEZA.RENRILIN.AddIns;
 using BRITEZA.RENRILIN.MVC.AddIn;
@@ -92,6 +93,30 @@ namespace Tests
                 last = y;
             }
             return bands;
+        }
+
+        /// <summary>Runs the action on another thread, with cross-thread use of controls refused, while this one handles its
+        /// window's messages; returns what the action threw.</summary>
+        public static Exception OnAnotherThread(System.Action action)
+        {
+            Exception error = null;
+            Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                Thread other = new Thread(() =>
+                {
+                    try { action(); }
+                    catch (Exception e) { error = e; }
+                });
+                other.Start();
+                while (other.IsAlive)
+                    Application.DoEvents();
+            }
+            finally
+            {
+                Control.CheckForIllegalCrossThreadCalls = false;
+            }
+            return error;
         }
 
         /// <summary>Closes the window and every form its views left open (floating windows, readers).</summary>
