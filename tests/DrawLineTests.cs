@@ -308,7 +308,7 @@ namespace Tests
         }
 
         [Fact]
-        public void EveryDownloadedMarkIsTheSystemsAndAFailedDownloadKeepsTheLinesHad()
+        public void AnalystMarksComeThroughCommentsAndAreNotHitHiddenAndAFailedDownloadOrBrokenFileKeepsTheChart()
         {
             Dictionary<string, string> settings = (Dictionary<string, string>)typeof(VersionUtility).GetProperty("Settings", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null, null);
             string url = settings["AnalysisLineUrl"], served = Path.GetTempFileName();
